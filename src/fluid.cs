@@ -213,7 +213,7 @@ namespace lanritor {
 
                 if (particles[i1].color != fgColor.FG_NONE && particles[i2].color != fgColor.FG_BLACK) {
                     var c = SBColorHelpers.sbColorBlending(particles[i1].color, particles[i2].color);
-                    if (c < fgColor.fgColorsCount) {
+                    if (c < fgColor.FG_NONE) {
                         particles[i1].color = particles[i2].color = c;
                     }
                 }

@@ -146,7 +146,7 @@ namespace lanritor
 			_star.position = (_starsLabel.position - new Vector2(_starsLabel.width*_starsLabel.ScaleXY+_star.width*_star.scale*0.6f,0));
 			
 			
-			CCSprite backButton = addBackButton(_screenLayer);
+			CCSprite backButton = addBackButton(_screenLayer, 0);
 			
 			_screenMenu.AddItemWithSprite(BACK_BUTTON,backButton,10);
 

@@ -197,7 +197,7 @@ namespace lanritor
 
                         Vector2 vel = Vector2.Multiply(normal, speed + speed_rand * CCMath.ccRandomMinus1_1());
 
-                        sbStaticPathParticle particle = new sbStaticPathParticle(path, i, pos, vel, dist - d, u, perp);
+                        sbStaticPathParticle particle = new sbStaticPathParticle(path, i, pos, vel, dist - d, u, perp, Vector2.Zero, 1);
                         _particles.Add(particle);
 
                         _particlesSprites[_particlesSpritesCount].pos = particle.pos;

@@ -73,7 +73,7 @@ namespace lanritor
 
         public override void step(float dt, Fluid fluid)
         {
-            if (_dt < _startDelay) return;
+            if (_dt < _startDelay) { _dt += dt; return; }
             
             int t = (int)Math.Round(_threshold * fluid.capacity);
             

@@ -17,27 +17,27 @@ namespace lanritor
 
 		public static void loadSounds()
 		{
-			_sounds[(int)sbSoundTypes.SOUND_POUR_OIL] =
+			_sounds[(int)sbSoundTypes.SOUND_OIL] =
 				new Sound("/Application/res/sounds/pour_oil_32.wav");
 			_sounds[(int)sbSoundTypes.SOUND_BUTTON_PRESS] =
 				new Sound("/Application/res/sounds/button_press.wav");
 			_sounds[(int)sbSoundTypes.SOUND_INDICATOR_ON] =
 				new Sound("/Application/res/sounds/indicator_on.wav");
-			_sounds[(int)sbSoundTypes.SOUND_MOVE] =
+			_sounds[(int)sbSoundTypes.SOUND_MOVING] =
 				new Sound("/Application/res/sounds/move.wav");
-			_sounds[(int)sbSoundTypes.SOUND_LINK_ROTATION] =
+			_sounds[(int)sbSoundTypes.SOUND_LINKED_ROTATION] =
 				new Sound("/Application/res/sounds/link_rotation.wav");
-			_sounds[(int)sbSoundTypes.SOUND_JUMP] =
+			_sounds[(int)sbSoundTypes.SOUND_GEAR_WHEEL] =
 				new Sound("/Application/res/sounds/movement22.wav");
 			_sounds[(int)sbSoundTypes.SOUND_WHEEL] =
 				new Sound("/Application/res/sounds/wheel.wav");
-			_sounds[(int)sbSoundTypes.SOUND_WHEEL_TICK] =
+			_sounds[(int)sbSoundTypes.SOUND_CLOCK_WHEEL] =
 				new Sound("/Application/res/sounds/tick_tick.wav");
 			_sounds[(int)sbSoundTypes.SOUND_ROTATION] =
 				new Sound("/Application/res/sounds/metal_rotation.wav");
-			_sounds[(int)sbSoundTypes.SOUND_CONFIRM] =
+			_sounds[(int)sbSoundTypes.SOUND_TAP] =
 				new Sound("/Application/res/sounds/confirm.wav");
-			_sounds[(int)sbSoundTypes.SOUND_ON] =
+			_sounds[(int)sbSoundTypes.SOUND_TUBE_ON] =
 				new Sound("/Application/res/sounds/on.wav");
 			_sounds[(int)sbSoundTypes.SOUND_WIN] =
 				new Sound("/Application/res/sounds/win.wav");

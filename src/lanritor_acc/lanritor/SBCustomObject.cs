@@ -316,7 +316,7 @@ namespace lanritor
                 }
                 if (_linkMovementToObj2 != null)
                 {
-					SBEye e = _linkMovementToObj as SBEye;
+					SBEye e = _linkMovementToObj2 as SBEye;
 
 					if (e != null)
                     	_linkMovementToObj2.appendMovement(Vector2.Subtract(p, pos));

@@ -14,14 +14,6 @@ using Rectangle = Sce.PlayStation.Core.Rectangle;
 
 namespace lanritor
 {
-    public interface ISBSceneObjectsObserver {
-        void objectCountOnSceneChanged(SBSceneObject obj, int objCount, bool added);
-        void objectCountChanged(SBSceneObject obj);
-        void changeGravity(Vector2 g);
-        void invertGravity();
-        void levelComplete();
-    }
-
     public class SBSceneObjects
     {
         public ISBSceneObjectsObserver observer;
@@ -118,7 +110,7 @@ namespace lanritor
                             if (colorant.color != fgColor.FG_BLACK)
                                 coloredOil = true;
 
-                            if (colorant.color != fgColor.FG_WHITE && colorant.color != fgColor.FG_RED)
+                            if (colorant.color != fgColor.FG_BLACK && colorant.color != fgColor.FG_RED)
                                 multipleOilColors = true;
                         }
                         

@@ -340,7 +340,7 @@ namespace lanritor
 			p.sprite.position = step;
 			p.sprite.rotation += p.rotationVelocity * dtV;
 			
-			if(p.step % (30 + CCMath.rand() * 40) == 0) {
+			if(p.step % (int)(30 + CCMath.frand() * 40) == 0) {
 				p.dir = Vector2.Normalize(Vector2.Add(dir, Vector2.Multiply(dirRand, CCMath.ccRandomMinus1_1())));
 			}
 			

@@ -13,7 +13,5 @@ namespace SimpleJson.Reflection
 {
 	public delegate object GetHandler(object source);
 
-	public delegate void MemberMapLoader(Type type, SafeDictionary<string, CacheResolver.MemberMap> memberMaps);
-
 	public delegate void SetHandler(object source, object value);
 }

@@ -335,7 +335,7 @@ namespace lanritor
                     CCBMFontLabel label = CCBMFontLabel.create(count.ToString(), "res/fonts/tw_outline_24_2.fnt");
                     AddChild(label, (SETTINGS.INVENTORY_MENU_Z+1));
                     
-                    if (i == (int)sbSceneObjectType.SB_OBJECT_TYPE_GRAVITY && SBShared.Shared().antigravityMode)
+                    if (i == (int)sbSceneObjectType.SB_GRAVITY_BUTTON && SBShared.Shared().antigravityMode)
                         sprite.rotation = 180.0f;
                     
                     label.position = new Vector2(dx+27.0f, dy+8.0f);

@@ -87,6 +87,21 @@ namespace lanritor
 			return (float)(rand() / (float)Int32.MaxValue);
 		}
 
+		public static Vector2 ccpMult(Vector2 v, float s)
+		{
+			return Vector2.Multiply(v, s);
+		}
+
+		public static float ccpLength(Vector2 v)
+		{
+			return v.Length();
+		}
+
+		public static Vector2 ccpNormalize(Vector2 v)
+		{
+			return Vector2.Normalize(v);
+		}
+
 		public static float cpvcross(Vector2 v1, Vector2 v2)
 		{
 			return v1.X * v2.Y - v1.Y * v2.X;
