@@ -1,0 +1,7 @@
+namespace lanritor
+{
+	// <g> (Inkscape layers included): its children are the nested elements.
+	public class FXSvgGroup : FXSvgNode
+	{
+	}
+}

@@ -1,0 +1,31 @@
+using System.IO;
+using System.Xml.Linq;
+using Sce.PlayStation.Core;
+
+namespace lanritor
+{
+	// <image>: path = href's file name without folder and extension; rect = box around the transformed
+	// centre (bottom-left origin, untransformed size); pos = transformed top-left corner; rotation clockwise.
+	public class FXSvgImage : FXSvgNode
+	{
+		public string path = "";
+		public CGRect rect;
+		public Vector2 pos;
+		public float rotation;
+		public FXSvgColor color;
+		public FXSvgColor strokeColor;
+
+		internal override void load(XElement e, float[] m, FXSvgParser parser)
+		{
+			float x = FXSvgParser.number(attributeValue("x"), 0), y = FXSvgParser.number(attributeValue("y"), 0);
+			float w = FXSvgParser.number(attributeValue("width"), 0), h = FXSvgParser.number(attributeValue("height"), 0);
+			path = Path.GetFileNameWithoutExtension((attributeValue("href") ?? "").Replace('\\', '/'));
+			pos = parser.map(m, x, y);
+			Vector2 c = parser.map(m, x + w * 0.5f, y + h * 0.5f);
+			rect = new CGRect(c.X - w * 0.5f, c.Y - h * 0.5f, w, h);
+			rotation = FXSvgParser.rotation(m);
+			color = FXSvgParser.color(attributeValue("fill"), floatAttributeValue("fill-opacity", 1));
+			strokeColor = FXSvgParser.color(attributeValue("stroke"), floatAttributeValue("stroke-opacity", 1));
+		}
+	}
+}

@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Xml.Linq;
+using Sce.PlayStation.Core;
+
+namespace lanritor
+{
+	// Base of every parsed SVG element: id, attributes by local name, children in document order.
+	public class FXSvgNode
+	{
+		public string nodeID = "";
+		public List<FXSvgNode> children = new List<FXSvgNode>();
+		Dictionary<string, string> _attributes = new Dictionary<string, string>();
+
+		// Reads the element's attributes: "prefix:name" and "name" for namespaced ones (a bare attribute
+		// wins the plain name, e.g. the project's type over sodipodi:type), then the style declarations.
+		internal void setAttributes(XElement e)
+		{
+			foreach (XAttribute a in e.Attributes())
+			{
+				if (a.IsNamespaceDeclaration) continue;
+				string name = a.Name.LocalName;
+				if (a.Name.Namespace == XNamespace.None) { _attributes[name] = a.Value; continue; }
+				string prefix = e.GetPrefixOfNamespace(a.Name.Namespace);
+				if (prefix != null) _attributes[prefix + ":" + name] = a.Value;
+				if (e.Attribute(name) == null) _attributes[name] = a.Value;
+			}
+			string style = attributeValue("style");
+			if (style != null)
+			{
+				foreach (string decl in style.Split(';'))
+				{
+					int i = decl.IndexOf(':');
+					if (i > 0) _attributes[decl.Substring(0, i).Trim()] = decl.Substring(i + 1).Trim();
+				}
+			}
+			nodeID = attributeValue("id") ?? "";
+		}
+
+		// Sets up geometry from the element with its accumulated transform m (a,b,c,d,e,f).
+		internal virtual void load(XElement e, float[] m, FXSvgParser parser)
+		{
+		}
+
+		public string attributeValue(string name)
+		{
+			string v;
+			return _attributes.TryGetValue(name, out v) ? v : null;
+		}
+
+		public float floatAttributeValue(string name, float def)
+		{
+			float f;
+			string v = attributeValue(name);
+			return v != null && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : def;
+		}
+
+		public bool hasAttribute(string name)
+		{
+			return _attributes.ContainsKey(name);
+		}
+
+		public bool hasAttribute(string name, string value)
+		{
+			return string.Equals(attributeValue(name), value, StringComparison.Ordinal);
+		}
+
+		// "selector:argument" -> selector (null when absent or empty).
+		public string selectorValue(string name)
+		{
+			string v = attributeValue(name);
+			if (string.IsNullOrEmpty(v)) return null;
+			int i = v.IndexOf(':');
+			string s = i < 0 ? v : v.Substring(0, i);
+			return s.Length > 0 ? s : null;
+		}
+
+		// "selector:argument" -> argument (null when there is none).
+		public string selectorArgumentValue(string name)
+		{
+			string v = attributeValue(name);
+			int i = v == null ? -1 : v.IndexOf(':');
+			return i < 0 || i == v.Length - 1 ? null : v.Substring(i + 1);
+		}
+
+		// "x,y" (or "x y") as written, Zero when absent or unreadable.
+		public Vector2 pointValue(string name)
+		{
+			string v = attributeValue(name);
+			if (v == null) return Vector2.Zero;
+			string[] p = v.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			float x, y;
+			if (p.Length < 2 || !float.TryParse(p[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+			    || !float.TryParse(p[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y)) return Vector2.Zero;
+			return new Vector2(x, y);
+		}
+
+		// Depth-first search of the descendants, in document order.
+		public FXSvgNode childById(string id)
+		{
+			foreach (FXSvgNode child in children)
+			{
+				if (child.nodeID == id) return child;
+				FXSvgNode found = child.childById(id);
+				if (found != null) return found;
+			}
+			return null;
+		}
+	}
+}

@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Xml;
+using System.Xml.Linq;
+using Sce.PlayStation.Core;
+
+namespace lanritor
+{
+	// Reads an (Inkscape-like) SVG into FXSvg* nodes in the game's y-up space: y_game = docHeight - y_svg.
+	public class FXSvgParser
+	{
+		public static float pathMinAngle = 5.0f;     // degrees: a path point turning less than this is dropped
+		public static float pathCurvePoints = 10.0f; // points per curve or arc segment
+
+		static readonly Regex NumberRx = new Regex(@"[-+]?(?:\d+\.?\d*|\.\d+)(?:[eE][-+]?\d+)?");
+		static readonly Regex LeadingRx = new Regex(@"^\s*([-+]?(?:\d+\.?\d*|\.\d+)(?:[eE][-+]?\d+)?)");
+		static readonly Regex TransformRx = new Regex(@"(\w+)\s*\(([^)]*)\)");
+
+		float _flipY = 320;
+
+		public FXSvgDoc Parse(string path)
+		{
+			using (Stream stream = SBResource.OpenStream(path))
+			{
+				if (stream == null) throw new FileNotFoundException("SVG resource not found: " + path, path);
+				return Parse(stream);
+			}
+		}
+
+		public FXSvgDoc Parse(Stream stream)
+		{
+			XmlReaderSettings settings = new XmlReaderSettings();
+			settings.DtdProcessing = DtdProcessing.Ignore;
+			XElement root = XDocument.Load(XmlReader.Create(stream, settings)).Root;
+
+			_flipY = number((string)root.Attribute("height"), 320);
+			List<float> viewBox = numbers((string)root.Attribute("viewBox"));
+			if (viewBox.Count == 4) _flipY = viewBox[1] + viewBox[3];
+
+			return build(root, new float[] { 1, 0, 0, 1, 0, 0 }) as FXSvgDoc;
+		}
+
+		FXSvgNode build(XElement e, float[] parent)
+		{
+			FXSvgNode node;
+			switch (e.Name.LocalName)
+			{
+			case "svg": node = new FXSvgDoc(); break;
+			case "g": node = new FXSvgGroup(); break;
+			case "image": node = new FXSvgImage(); break;
+			case "path": node = new FXSvgPath(); break;
+			case "rect": node = new FXSvgRect(); break;
+			case "text": node = new FXSvgText(); break;
+			default: return null;
+			}
+			node.setAttributes(e);
+			float[] m = multiply(parent, transform(node.attributeValue("transform")));
+			node.load(e, m, this);
+
+			if (node is FXSvgGroup)
+			{
+				foreach (XElement child in e.Elements())
+				{
+					FXSvgNode c = build(child, m);
+					if (c != null) node.children.Add(c);
+				}
+			}
+			return node;
+		}
+
+		// SVG user point through the matrix, then flipped into game space.
+		internal Vector2 map(float[] m, float x, float y)
+		{
+			return new Vector2(m[0] * x + m[2] * y + m[4], _flipY - (m[1] * x + m[3] * y + m[5]));
+		}
+
+		// Clockwise rotation (radians) of the matrix.
+		internal static float rotation(float[] m)
+		{
+			return (float)Math.Atan2(m[1], m[0]);
+		}
+
+		internal static float scale(float[] m)
+		{
+			return (float)Math.Sqrt(Math.Abs(m[0] * m[3] - m[1] * m[2]));
+		}
+
+		internal static List<float> numbers(string s)
+		{
+			List<float> list = new List<float>();
+			if (s == null) return list;
+			foreach (Match match in NumberRx.Matches(s))
+				list.Add(float.Parse(match.Value, NumberStyles.Float, CultureInfo.InvariantCulture));
+			return list;
+		}
+
+		// The leading number of a length such as "480", "480px" or "2.5px"; def when there is none.
+		internal static float number(string s, float def)
+		{
+			Match match = s == null ? null : LeadingRx.Match(s);
+			return match != null && match.Success ? float.Parse(match.Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture) : def;
+		}
+
+		// "#rgb" / "#rrggbb" with the given alpha; "none" is transparent; anything else is black.
+		internal static FXSvgColor color(string v, float alpha)
+		{
+			FXSvgColor c = new FXSvgColor();
+			c.a = v == "none" ? 0 : alpha;
+			if (v == null || !v.StartsWith("#")) return c;
+			string h = v.Substring(1);
+			if (h.Length == 3) h = new string(new char[] { h[0], h[0], h[1], h[1], h[2], h[2] });
+			int rgb;
+			if (h.Length == 6 && int.TryParse(h, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out rgb))
+			{
+				c.r = ((rgb >> 16) & 255) / 255f;
+				c.g = ((rgb >> 8) & 255) / 255f;
+				c.b = (rgb & 255) / 255f;
+			}
+			return c;
+		}
+
+		// m1 * m2 (m2 applied first); matrices are (a,b,c,d,e,f) as in SVG.
+		static float[] multiply(float[] m1, float[] m2)
+		{
+			return new float[] {
+				m1[0] * m2[0] + m1[2] * m2[1], m1[1] * m2[0] + m1[3] * m2[1],
+				m1[0] * m2[2] + m1[2] * m2[3], m1[1] * m2[2] + m1[3] * m2[3],
+				m1[0] * m2[4] + m1[2] * m2[5] + m1[4], m1[1] * m2[4] + m1[3] * m2[5] + m1[5] };
+		}
+
+		// translate, matrix, rotate (degrees, optional centre) and scale, composed left to right.
+		static float[] transform(string s)
+		{
+			float[] m = { 1, 0, 0, 1, 0, 0 };
+			if (s == null) return m;
+			foreach (Match t in TransformRx.Matches(s))
+			{
+				List<float> v = numbers(t.Groups[2].Value);
+				float[] n = { 1, 0, 0, 1, 0, 0 };
+				switch (t.Groups[1].Value)
+				{
+				case "matrix":
+					if (v.Count == 6) n = v.ToArray();
+					break;
+				case "translate":
+					n[4] = v.Count > 0 ? v[0] : 0;
+					n[5] = v.Count > 1 ? v[1] : 0;
+					break;
+				case "scale":
+					n[0] = v.Count > 0 ? v[0] : 1;
+					n[3] = v.Count > 1 ? v[1] : n[0];
+					break;
+				case "rotate":
+					double a = (v.Count > 0 ? v[0] : 0) * Math.PI / 180;
+					float cos = (float)Math.Cos(a), sin = (float)Math.Sin(a);
+					float cx = v.Count > 2 ? v[1] : 0, cy = v.Count > 2 ? v[2] : 0;
+					n = new float[] { cos, sin, -sin, cos, cx - cos * cx + sin * cy, cy - sin * cx - cos * cy };
+					break;
+				}
+				m = multiply(m, n);
+			}
+			return m;
+		}
+	}
+}

@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using Sce.PlayStation.Core;
+
+namespace lanritor
+{
+	// <path>: d (M L H V C A Z, absolute and relative) flattened into a polyline in game space. Curves and arcs
+	// give FXSvgParser.pathCurvePoints points each; points turning less than pathMinAngle degrees and zero-length
+	// steps are dropped (first and last kept). A z appends the subpath's start point and makes the path closed.
+	// Circles are Inkscape arcs (sodipodi:type="arc"): center/radius from sodipodi:cx, cy, rx.
+	public class FXSvgPath : FXSvgNode
+	{
+		static readonly Regex TokenRx = new Regex(@"[A-Za-z]|[-+]?(?:\d+\.?\d*|\.\d+)(?:[eE][-+]?\d+)?");
+
+		public Vector2[] points = new Vector2[0];
+		public int pointsCount;
+		public float[] distances = new float[0];   // distances[i] = |points[i+1] - points[i]|
+		public Vector2[] directions = new Vector2[0]; // unit vectors points[i] -> points[i+1]
+		public CGRect bb;
+		public float strokeWidth;
+		public FXSvgColor strokeColor;
+		public bool closed;
+		public bool isCircle;
+		public Vector2 center;
+		public float radius;
+
+		public bool notEnoughPoints
+		{
+			get { return pointsCount < 2; }
+		}
+
+		internal override void load(XElement e, float[] m, FXSvgParser parser)
+		{
+			strokeWidth = FXSvgParser.number(attributeValue("stroke-width"), 1) * FXSvgParser.scale(m);
+			strokeColor = FXSvgParser.color(attributeValue("stroke"), floatAttributeValue("stroke-opacity", 1));
+			isCircle = attributeValue("sodipodi:type") == "arc";
+			if (isCircle)
+			{
+				center = parser.map(m, floatAttributeValue("sodipodi:cx", 0), floatAttributeValue("sodipodi:cy", 0));
+				radius = floatAttributeValue("sodipodi:rx", 0) * FXSvgParser.scale(m);
+			}
+
+			List<Vector2> pts = new List<Vector2>();
+			foreach (Vector2 p in flatten(attributeValue("d") ?? "", Math.Max(1, (int)FXSvgParser.pathCurvePoints)))
+			{
+				Vector2 q = parser.map(m, p.X, p.Y);
+				if (pts.Count == 0 || (q - pts[pts.Count - 1]).Length() > 1e-4f) pts.Add(q);
+			}
+			simplify(pts, (float)Math.Cos(FXSvgParser.pathMinAngle * Math.PI / 180));
+
+			points = pts.ToArray();
+			pointsCount = points.Length;
+			distances = new float[Math.Max(0, pointsCount - 1)];
+			directions = new Vector2[distances.Length];
+			for (int i = 0; i < distances.Length; i++)
+			{
+				Vector2 d = points[i + 1] - points[i];
+				distances[i] = d.Length();
+				directions[i] = d * (1 / distances[i]);
+			}
+
+			if (pointsCount == 0) return;
+			float l = points[0].X, r = l, b = points[0].Y, t = b;
+			foreach (Vector2 p in points)
+			{
+				l = Math.Min(l, p.X); r = Math.Max(r, p.X);
+				b = Math.Min(b, p.Y); t = Math.Max(t, p.Y);
+			}
+			bb = new CGRect(l, b, r - l, t - b);
+		}
+
+		// Drops each inner point whose turn (from the last kept point) is below the angle whose cosine is minCos.
+		static void simplify(List<Vector2> pts, float minCos)
+		{
+			if (pts.Count < 3) return;
+			List<Vector2> kept = new List<Vector2> { pts[0] };
+			for (int i = 1; i < pts.Count - 1; i++)
+			{
+				Vector2 a = pts[i] - kept[kept.Count - 1], b = pts[i + 1] - pts[i];
+				if ((a.X * b.X + a.Y * b.Y) / (a.Length() * b.Length()) < minCos) kept.Add(pts[i]);
+			}
+			kept.Add(pts[pts.Count - 1]);
+			pts.Clear();
+			pts.AddRange(kept);
+		}
+
+		// The path data as a polyline in SVG user space.
+		List<Vector2> flatten(string d, int n)
+		{
+			List<Vector2> pts = new List<Vector2>();
+			MatchCollection tokens = TokenRx.Matches(d);
+			int i = 0;
+			char cmd = 'M';
+			float cx = 0, cy = 0, sx = 0, sy = 0;
+			Func<float> next = () => float.Parse(tokens[i++].Value, NumberStyles.Float, CultureInfo.InvariantCulture);
+			while (i < tokens.Count)
+			{
+				if (char.IsLetter(tokens[i].Value[0])) cmd = tokens[i++].Value[0];
+				bool rel = char.IsLower(cmd);
+				float ox = rel ? cx : 0, oy = rel ? cy : 0;
+				switch (char.ToUpperInvariant(cmd))
+				{
+				case 'Z':
+					closed = true;
+					cx = sx; cy = sy;
+					pts.Add(new Vector2(sx, sy));
+					cmd = '?'; // numbers after z are skipped
+					continue;
+				case 'M':
+					cx = sx = ox + next(); cy = sy = oy + next();
+					cmd = rel ? 'l' : 'L'; // further pairs are line-tos
+					break;
+				case 'L':
+					cx = ox + next(); cy = oy + next();
+					break;
+				case 'H':
+					cx = ox + next();
+					break;
+				case 'V':
+					cy = oy + next();
+					break;
+				case 'C':
+					float x1 = ox + next(), y1 = oy + next(), x2 = ox + next(), y2 = oy + next(), x = ox + next(), y = oy + next();
+					for (int k = 1; k < n; k++)
+					{
+						float t = (float)k / n, u = 1 - t;
+						pts.Add(new Vector2(u * u * u * cx + 3 * u * u * t * x1 + 3 * u * t * t * x2 + t * t * t * x,
+						                    u * u * u * cy + 3 * u * u * t * y1 + 3 * u * t * t * y2 + t * t * t * y));
+					}
+					cx = x; cy = y;
+					break;
+				case 'A':
+					float rx = next(), ry = next(), phi = next(), large = next(), sweep = next();
+					float ax = ox + next(), ay = oy + next();
+					arc(pts, cx, cy, Math.Abs(rx), Math.Abs(ry), phi, large != 0, sweep != 0, ax, ay, n);
+					cx = ax; cy = ay;
+					break;
+				default: // unsupported command: skip its numbers
+					i++;
+					continue;
+				}
+				pts.Add(new Vector2(cx, cy));
+			}
+			return pts;
+		}
+
+		// SVG elliptical arc (endpoint form, SVG 1.1 F.6.5) from (x1,y1) to (x2,y2): the n-1 inner points.
+		static void arc(List<Vector2> pts, float x1, float y1, float rx, float ry, float phiDeg, bool large, bool sweep, float x2, float y2, int n)
+		{
+			if (rx == 0 || ry == 0 || (x1 == x2 && y1 == y2)) return;
+			double phi = phiDeg * Math.PI / 180, cos = Math.Cos(phi), sin = Math.Sin(phi);
+			double dx = (x1 - x2) / 2.0, dy = (y1 - y2) / 2.0;
+			double xp = cos * dx + sin * dy, yp = -sin * dx + cos * dy;
+			double lambda = xp * xp / (rx * rx) + yp * yp / (ry * ry);
+			double rxd = rx, ryd = ry;
+			if (lambda > 1) { rxd *= Math.Sqrt(lambda); ryd *= Math.Sqrt(lambda); }
+			double num = rxd * rxd * ryd * ryd - rxd * rxd * yp * yp - ryd * ryd * xp * xp;
+			double den = rxd * rxd * yp * yp + ryd * ryd * xp * xp;
+			double coef = Math.Sqrt(Math.Max(0, num / den)) * (large == sweep ? -1 : 1);
+			double cxp = coef * rxd * yp / ryd, cyp = -coef * ryd * xp / rxd;
+			double ccx = cos * cxp - sin * cyp + (x1 + x2) / 2.0, ccy = sin * cxp + cos * cyp + (y1 + y2) / 2.0;
+			double t1 = Math.Atan2((yp - cyp) / ryd, (xp - cxp) / rxd);
+			double dt = Math.Atan2((-yp - cyp) / ryd, (-xp - cxp) / rxd) - t1;
+			if (sweep && dt < 0) dt += 2 * Math.PI;
+			else if (!sweep && dt > 0) dt -= 2 * Math.PI;
+			for (int k = 1; k < n; k++)
+			{
+				double t = t1 + dt * k / n;
+				pts.Add(new Vector2((float)(ccx + rxd * Math.Cos(t) * cos - ryd * Math.Sin(t) * sin),
+				                    (float)(ccy + rxd * Math.Cos(t) * sin + ryd * Math.Sin(t) * cos)));
+			}
+		}
+	}
+}
