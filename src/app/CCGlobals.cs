@@ -11,6 +11,7 @@ namespace lanritor
 		public static Vector2 bgImageSize;
 		
 		public static Vector4 CLEAR_COLOR = Colors.Black;
+		public static string DocumentsPath = "/Documents/";
 
 		public static bool UNLOCK_ALL_LEVELS = false;
 		public static bool LOCK_LAST_CHAPTERS = false;
