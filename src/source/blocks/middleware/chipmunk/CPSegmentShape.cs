@@ -1,0 +1,46 @@
+using Sce.PlayStation.Core;
+
+namespace lanritor
+{
+	// capsule a-b (body-local) of radius r
+	public class CPSegmentShape : CPShape
+	{
+		public Vector2 a, b;
+		public float r;
+		public Vector2 ta, tb, tn;
+
+		public CPSegmentShape(CPBody body, Vector2 a, Vector2 b, float r) : base(body)
+		{
+			this.a = a;
+			this.b = b;
+			this.r = r;
+			cacheBB(body.p, body.rot);
+		}
+
+		public override CPShape Copy(CPBody body)
+		{
+			return new CPSegmentShape(body, a, b, r);
+		}
+
+		public override void cacheBB(Vector2 p, Vector2 rot)
+		{
+			ta = p + CCMath.cpvRotate(a, rot);
+			tb = p + CCMath.cpvRotate(b, rot);
+			Vector2 d = tb - ta;
+			tn = d.LengthSquared() > 0f ? Vector2.Normalize(new Vector2(-d.Y, d.X)) : new Vector2(0f, 1f);
+			bb = new CGRect(System.Math.Min(ta.X, tb.X) - r, System.Math.Min(ta.Y, tb.Y) - r,
+			                System.Math.Max(ta.X, tb.X) + r, System.Math.Max(ta.Y, tb.Y) + r, true);
+		}
+
+		public override float nearest(Vector2 q, out Vector2 c, out Vector2 n)
+		{
+			Vector2 s = closestOnSegment(q, ta, tb);
+			float d = Vector2.Distance(q, s);
+			n = d > 0.0001f ? (q - s) * (1f / d) : tn;
+			c = s + n * r;
+			return d - r;
+		}
+
+		public override Vector2 center { get { return (ta + tb) * 0.5f; } }
+	}
+}
