@@ -36,7 +36,7 @@ namespace lanritor
         {
             if (_visitCount > 10)
             {
-                SBCutScene _cutScene = (SBCutScene)System.Activator.CreateInstance(_cutSceneClass, _touchEnabled);
+                SBCutScene _cutScene = (SBCutScene)System.Activator.CreateInstance(_cutSceneClass, new object[] { _touchEnabled });
 				Director.Instance.ReplaceScene(_cutScene);
             }
             base.Visit(dt);
