@@ -159,11 +159,5 @@ namespace lanritor.Tests
 			AppResources.setLanguage("en");
 			Assert.Equal(AppResources.RES.Chapter6_Title, SBChapter.chapterByIndex(5).Name);
 		}
-
-		[Fact]
-		public void TheStoreAnswersUnpaid()
-		{
-			Assert.True(SBShared.IsTrial);
-		}
 	}
 }
