@@ -196,5 +196,11 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		{
 			CurrentScene?.DrawHierarchy();
 		}
+
+		// Leaves the running scene (its OnExit), as the program ends.
+		public static void Terminate()
+		{
+			Instance.CurrentScene?.OnExit();
+		}
 	}
 }

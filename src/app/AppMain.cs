@@ -61,6 +61,7 @@ namespace lanritor
 			}
 
 			(Director.Instance.CurrentScene as SBLevelScene)?.saveUserStateForActivation();
+			Director.Terminate();
 		}
 	}
 }
