@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Imaging;
 
@@ -12,8 +11,6 @@ namespace lanritor
 		float _sx, _sy;
 
 		public float friction;
-		public List<CGRect> permanentActiveRects = new List<CGRect>();
-		public List<CGRect> activeRects = new List<CGRect>();
 
 		public SBLevelData(string path, SBWorldSettings ws)
 		{
@@ -32,22 +29,17 @@ namespace lanritor
 			_sy = _h / ws.height;
 		}
 
-		public sbPointDataType pointType(Vector2 p)
-		{
-			float fx = p.X * _sx, fy = p.Y * _sy;
-			if (fx < 0f || fy < 0f || fx >= _w || fy >= _h)
-				return sbPointDataType.NONE_POINT;
-			return _map[(_h - 1 - (int)fy) * _w + (int)fx];
-		}
-
+		// a point outside the image is not ground
 		public bool isGround(Vector2 p)
 		{
-			return pointType(p) == sbPointDataType.GROUND_POINT;
+			float fx = p.X * _sx, fy = p.Y * _sy;
+			return fx >= 0f && fy >= 0f && fx < _w && fy < _h
+				&& _map[(_h - 1 - (int)fy) * _w + (int)fx] == sbPointDataType.GROUND_POINT;
 		}
 
+		// a custom object's area: the resolver tests every on-scene shape at its current pose, so no rect is kept
 		public void AddPermanentActiveCollision(CGRect rect)
 		{
-			permanentActiveRects.Add(rect);
 		}
 	}
 }

@@ -16,7 +16,6 @@ namespace lanritor
 
 		public float Angle
 		{
-			get { return a; }
 			set
 			{
 				a = value;

@@ -12,7 +12,6 @@ namespace lanritor
 		{
 			r = radius;
 			c = offset;
-			cacheBB(body.p, body.rot);
 		}
 
 		public override CPShape Copy(CPBody body)
@@ -33,7 +32,5 @@ namespace lanritor
 			cp = tc + n * r;
 			return d - r;
 		}
-
-		public override Vector2 center { get { return tc; } }
 	}
 }

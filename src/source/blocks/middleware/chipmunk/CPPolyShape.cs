@@ -5,14 +5,13 @@ namespace lanritor
 	// closed polygon (either winding, may be concave); verts are body-local
 	public class CPPolyShape : CPShape
 	{
-		public Vector2[] verts;
-		public Vector2[] tVerts;
+		Vector2[] verts;
+		Vector2[] tVerts;
 
 		public CPPolyShape(CPBody body, Vector2[] verts) : base(body)
 		{
 			this.verts = verts;
 			tVerts = new Vector2[verts.Length];
-			cacheBB(body.p, body.rot);
 		}
 
 		public override CPShape Copy(CPBody body)
@@ -59,16 +58,6 @@ namespace lanritor
 			else
 				n = edgeN.LengthSquared() > 0f ? Vector2.Normalize(edgeN) : new Vector2(0f, 1f);
 			return inside ? -dist : dist;
-		}
-
-		public override Vector2 center
-		{
-			get
-			{
-				Vector2 s = Vector2.Zero;
-				foreach (Vector2 v in tVerts) s += v;
-				return s * (1f / tVerts.Length);
-			}
 		}
 	}
 }

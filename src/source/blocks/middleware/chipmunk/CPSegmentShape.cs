@@ -2,19 +2,18 @@ using Sce.PlayStation.Core;
 
 namespace lanritor
 {
-	// capsule a-b (body-local) of radius r
+	// capsule a-b of radius r
 	public class CPSegmentShape : CPShape
 	{
-		public Vector2 a, b;
+		Vector2 a, b;     // body-local
 		public float r;
-		public Vector2 ta, tb, tn;
+		public Vector2 ta, tb;
 
 		public CPSegmentShape(CPBody body, Vector2 a, Vector2 b, float r) : base(body)
 		{
 			this.a = a;
 			this.b = b;
 			this.r = r;
-			cacheBB(body.p, body.rot);
 		}
 
 		public override CPShape Copy(CPBody body)
@@ -26,8 +25,6 @@ namespace lanritor
 		{
 			ta = p + CCMath.cpvRotate(a, rot);
 			tb = p + CCMath.cpvRotate(b, rot);
-			Vector2 d = tb - ta;
-			tn = d.LengthSquared() > 0f ? Vector2.Normalize(new Vector2(-d.Y, d.X)) : new Vector2(0f, 1f);
 			bb = new CGRect(System.Math.Min(ta.X, tb.X) - r, System.Math.Min(ta.Y, tb.Y) - r,
 			                System.Math.Max(ta.X, tb.X) + r, System.Math.Max(ta.Y, tb.Y) + r, true);
 		}
@@ -36,11 +33,13 @@ namespace lanritor
 		{
 			Vector2 s = closestOnSegment(q, ta, tb);
 			float d = Vector2.Distance(q, s);
-			n = d > 0.0001f ? (q - s) * (1f / d) : tn;
+			Vector2 ab = tb - ta;
+			if (d > 0.0001f)
+				n = (q - s) * (1f / d);
+			else
+				n = ab.LengthSquared() > 0f ? Vector2.Normalize(new Vector2(-ab.Y, ab.X)) : new Vector2(0f, 1f);
 			c = s + n * r;
 			return d - r;
 		}
-
-		public override Vector2 center { get { return (ta + tb) * 0.5f; } }
 	}
 }

@@ -5,7 +5,7 @@ namespace lanritor
 	public abstract class CPShape
 	{
 		public CPBody body;
-		public sbCollisionTypes collision_type = sbCollisionTypes.SB_DEFAULT_COLLISION;
+		public sbCollisionTypes collision_type;
 		public float e;          // elasticity (solid) / button counter / volume colour
 		public float u = 1f;     // friction (solid) / button threshold / wind strength
 		public object data;
@@ -23,8 +23,6 @@ namespace lanritor
 
 		// signed distance from q to the surface (negative inside); c = nearest surface point, n = outward normal
 		public abstract float nearest(Vector2 q, out Vector2 c, out Vector2 n);
-
-		public abstract Vector2 center { get; }
 
 		internal static Vector2 closestOnSegment(Vector2 q, Vector2 a, Vector2 b)
 		{

@@ -3,7 +3,7 @@ using Sce.PlayStation.Core;
 
 namespace lanritor
 {
-	// Shapes are never removed: a level load makes a new space.
+	// Shapes are never removed: a level load makes a new space. Adding a shape gives it its world geometry.
 	public class CPSpace
 	{
 		public Vector2 gravity;

@@ -8,7 +8,7 @@ namespace lanritor
 	// Solid (default) shapes and the ground push oil out; every typed shape is a zone with its own rule.
 	public class SBChipmunkSpace
 	{
-		public delegate void Responder(int i, CPShape s, float sd, ref SBSpaceHashQueryAttributes a);
+		delegate void Responder(int i, CPShape s, float sd, ref SBSpaceHashQueryAttributes a);
 
 		const float FRICTION = 0.05f;     // tangential damping per contact step, times u (or ground_friction)
 		const float WIND_SPEED = 10f;     // wind/carrier target speed per unit of u (as the fan draws it)
@@ -40,7 +40,7 @@ namespace lanritor
 			_responders[(int)sbCollisionTypes.SB_MAGNET_COLLISION] = (int i, CPShape s, float sd, ref SBSpaceHashQueryAttributes a) =>
 				attract(ref a.fluid.particles[i], s.body.p, s.u);
 			_responders[(int)sbCollisionTypes.SB_PULL_COLLISION] = (int i, CPShape s, float sd, ref SBSpaceHashQueryAttributes a) =>
-				attract(ref a.fluid.particles[i], s.center, s.u);
+				attract(ref a.fluid.particles[i], s.bb.Center, s.u);
 			_responders[(int)sbCollisionTypes.SB_COLORANT_COLLISION] = colorantResponder;
 			_responders[(int)sbCollisionTypes.SB_BUTTON_COLLISION] = (int i, CPShape s, float sd, ref SBSpaceHashQueryAttributes a) =>
 			{
@@ -66,25 +66,10 @@ namespace lanritor
 					s.cacheBB(s.body.p, s.body.rot);
 		}
 
-		// where shapes can be while the oil runs (kept in levelData; the resolver tests every shape anyway)
+		// the resolver tests every on-scene shape at its current pose: the start only brings the poses up to date
 		public void cacheActiveShapesBBs(SBLevelData levelData)
 		{
-			levelData.activeRects.Clear();
-			foreach (CPShape s in space.shapes)
-			{
-				CPBody b = s.body;
-				if (!b.onScene) continue;
-				s.cacheBB(b.p, b.rot);
-				if (b.userFlag == 2) continue;
-				CGRect r = s.bb;
-				if (b.userFlag == 1)
-				{
-					float d = Math.Max(Vector2.Distance(b.p, new Vector2(r.x, r.y)), Vector2.Distance(b.p, new Vector2(r.r, r.t)));
-					d = Math.Max(d, Math.Max(Vector2.Distance(b.p, new Vector2(r.x, r.t)), Vector2.Distance(b.p, new Vector2(r.r, r.y))));
-					r = new CGRect(b.p.X - d, b.p.Y - d, b.p.X + d, b.p.Y + d, true);
-				}
-				levelData.activeRects.Add(r);
-			}
+			step(0f);
 		}
 
 		public void resolveCollisionsWithFluid(Fluid fluid, float dt, SBLevelData levelData)
@@ -105,8 +90,6 @@ namespace lanritor
 
 			SBSpaceHashQueryAttributes attrs = new SBSpaceHashQueryAttributes();
 			attrs.fluid = fluid;
-			attrs.r = fluid.r;
-			attrs.dt = dt;
 			float r = fluid.r;
 			for (int i = 0; i < fluid.particlesCount; i++)
 			{
@@ -291,9 +274,9 @@ namespace lanritor
 		{
 			SBColorant colorant = (SBColorant)s.data;
 			Fluid f = a.fluid;
-			bool entering = f.colorantTimes[i].colorantID != colorant.colorantID || f.colorantTimes[i].stepNumber < f.currentStep - 1;
-			f.colorantTimes[i].colorantID = colorant.colorantID;
-			f.colorantTimes[i].stepNumber = f.currentStep;
+			ref fgColorTime t = ref f.colorantTimes[i];
+			bool entering = enters(ref t.stepNumber, t.colorantID == colorant.colorantID, f.currentStep);
+			t.colorantID = colorant.colorantID;
 			if (!entering) return;
 			fgColor c = SBColorHelpers.sbColorBlending(f.particles[i].color, colorant.color);
 			if (c != fgColor.FG_NONE)
@@ -305,16 +288,20 @@ namespace lanritor
 		{
 			SBTeleporter tp = (SBTeleporter)s.data;
 			Fluid f = a.fluid;
-			if (f.teleportTimes[i].teleportID == tp.teleporterPairID && f.teleportTimes[i].stepNumber >= f.currentStep - 1)
-			{
-				f.teleportTimes[i].stepNumber = f.currentStep;
-				return;
-			}
+			ref fgTeleportTime t = ref f.teleportTimes[i];
+			if (!enters(ref t.stepNumber, t.teleportID == tp.teleporterPairID, f.currentStep)) return;
+			t.teleportID = tp.teleporterPairID;
 			if (f.particles[i].velocity.LengthSquared() < 0.000001f)
 				f.particles[i].velocity = space.gravity;
 			tp.teleportParticle(ref f.particles[i], sd);
-			f.teleportTimes[i].teleportID = tp.teleporterPairID;
-			f.teleportTimes[i].stepNumber = f.currentStep;
+		}
+
+		// colorant and teleport: true unless the particle touched a zone of the same id in the last step; marks this step
+		static bool enters(ref int stepNumber, bool sameId, int currentStep)
+		{
+			bool stays = sameId && stepNumber >= currentStep - 1;
+			stepNumber = currentStep;
+			return !stays;
 		}
 	}
 }
