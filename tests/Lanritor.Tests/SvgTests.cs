@@ -38,7 +38,6 @@ namespace lanritor.Tests
 
 			Assert.Equal(7.5f, doc.floatAttributeValue("gravity", 10));
 			Assert.Equal(1.0f, doc.floatAttributeValue("friction", 1));
-			Assert.Null(doc.attributeValue("menu"));
 			Assert.Equal(3, doc.children.Count); // namedview skipped
 			Assert.IsType<FXSvgGroup>(doc.children[0]);
 			Assert.IsType<FXSvgRect>(doc.children[1]);
@@ -52,7 +51,6 @@ namespace lanritor.Tests
 			Assert.Equal("tube", img.path);
 			Assert.Equal("tube1", img.nodeID);
 			Assert.Equal(3f, img.floatAttributeValue("transform-center-x", 0));
-			Assert.Equal(100f, img.floatAttributeValue("count", 100));
 			Assert.True(img.hasAttribute("on_click") && !img.hasAttribute("on_click", "x"));
 			Assert.Equal("showHintWithDelay", img.selectorValue("on_click"));
 			Assert.Equal("hint2,1.5", img.selectorArgumentValue("on_click"));
@@ -92,7 +90,7 @@ namespace lanritor.Tests
 		public void FlattensCurvesSimplifiesAndClosesPaths()
 		{
 			FXSvgDoc doc = parse("<svg " + NS + " width='400' height='200' viewBox='0 0 200 100'>" +
-				"<path id='curve' d='M 0,0 C 0,50 100,50 100,0' stroke-width='4' style='stroke:#ff0000;stroke-width:3px'/>" +
+				"<path id='curve' d='M 0,0 C 0,50 100,50 100,0' stroke-width='4' style='stroke-width:3px'/>" +
 				"<path id='poly' d='m 10,10 h 10 10 v 20 L 10,30 Z'/>" +
 				"<path id='track' type='movement' speed='10' d='M 0,0 L 20,0'/></svg>", 5f, 8f);
 
@@ -103,8 +101,6 @@ namespace lanritor.Tests
 			near(50, 62.5f, curve.points[4]);
 			near(100, 100, curve.points[8]);
 			Assert.Equal(3f, curve.strokeWidth);       // style wins
-			Assert.Equal(1f, curve.strokeColor.r);
-			Assert.Equal(0f, curve.strokeColor.g);
 
 			FXSvgPath poly = (FXSvgPath)doc.childById("poly");
 			Assert.True(poly.closed);

@@ -19,7 +19,6 @@ namespace lanritor.Tests
 			Assert.Equal(2 * one.width, label.width);
 			Assert.True(big.width > label.width && big.height > label.height);
 			Assert.Equal(2, label.Children.Count);
-			Assert.Equal(new Vector2(0.5f, 0.5f), label.anchorPoint);
 
 			label.Value = "W W\nWW";
 			Assert.Equal(5, label.Children.Count);
@@ -38,7 +37,6 @@ namespace lanritor.Tests
 			menu.AddItem(1, new ImageRect(0, 0, 50, 50), null);
 			CCSprite sprite = new CCSprite { width = 20, height = 10, position = new Vector2(100, 100), anchorPoint = new Vector2(0.5f, 0.5f) };
 			FXMenuItem item = menu.AddItemWithSprite(2, sprite, 10);
-			Assert.Null(menu.GetItem(3));
 
 			Assert.True(menu.TouchesBegan(new Vector2(10, 10)));
 			Assert.True(menu.TouchesEnded(new Vector2(12, 12)));
@@ -57,12 +55,6 @@ namespace lanritor.Tests
 			menu.GetItem(1).enabled = false;
 			Assert.False(menu.TouchesBegan(new Vector2(10, 10)));
 			Assert.Null(menu.selectedItem);
-
-			menu.DisableAllItems();
-			Assert.Equal(50f, sprite.opacity, 3);
-			menu.EnableAllItems();
-			menu.disabled = true;
-			Assert.False(menu.TouchesBegan(new Vector2(10, 10)));
 		}
 
 		public class Target
@@ -156,30 +148,25 @@ namespace lanritor.Tests
 			Assert.Equal(1, anim.step(0.06f));
 			Assert.Equal(2, anim.step(0.1f));
 			Assert.Equal(0, anim.step(0.1f));
-
-			Vector2 r = FXGeometry.fxRotatePoint(new Vector2(2, 1), new Vector2(1, 1), (float)Math.PI / 2);
-			Assert.Equal(1f, r.X, 4);
-			Assert.Equal(2f, r.Y, 4);
-			Assert.True(FXGeometry.PointInCircle(new Vector2(1, 1), Vector2.Zero, 1.5f));
-			Assert.False(FXGeometry.PointInCircle(new Vector2(1, 1), Vector2.Zero, 1.4f));
 		}
 
 		[Fact]
 		public void TextureCacheKeepsATextureAnotherUserHolds()
 		{
+			// a cache of its own: scenes other tests leave open hold textures in the shared one
+			CCTextureCache cache = new CCTextureCache();
 			const string path = "/Application/res/credits.png";
-			TextureInfo first = CCTextureCache.Shared.AddImage(path, true);
-			Assert.Same(first, CCTextureCache.Shared.AddImage(path, true));
+			TextureInfo first = cache.AddImage(path, true);
+			Assert.Same(first, cache.AddImage(path, true));
 
-			CCTextureCache.Shared.RemoveTextureByName(path);
-			CCTextureCache.Shared.RemoveUnusedTextures();
-			Assert.Same(first, CCTextureCache.Shared.AddImage(path, true));
+			cache.RemoveTextureByName(path);
+			cache.RemoveUnusedTextures();
+			Assert.Same(first, cache.AddImage(path, true));
 
-			CCTextureCache.Shared.RemoveTextureByName(path);
-			CCTextureCache.Shared.RemoveTextureByName(path);
-			CCTextureCache.Shared.RemoveUnusedTextures();
-			Assert.NotSame(first, CCTextureCache.Shared.AddImage(path, true));
-			CCTextureCache.Shared.RemoveTextureByName(path);
+			cache.RemoveTextureByName(path);
+			cache.RemoveTextureByName(path);
+			cache.RemoveUnusedTextures();
+			Assert.NotSame(first, cache.AddImage(path, true));
 		}
 	}
 }

@@ -4,7 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 using Sce.PlayStation.Core;
-using Sce.PlayStation.Core.Graphics;
+using Sce.PlayStation.Core.Imaging;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 
@@ -18,7 +18,6 @@ namespace lanritor
 		{
 			public Dictionary<int, ccBMFontDef> chars = new Dictionary<int, ccBMFontDef>();
 			public Dictionary<int, _KerningHashElement> kernings = new Dictionary<int, _KerningHashElement>();
-			public ccBMFontPadding padding;
 			public int lineHeight;
 			public TextureInfo texture;
 		}
@@ -67,12 +66,7 @@ namespace lanritor
 					foreach (Match m in _pair.Matches(line))
 						v[m.Groups[1].Value] = m.Groups[2].Value.Trim('"');
 
-					if (tag == "info" && v.ContainsKey("padding"))
-					{
-						string[] p = v["padding"].Split(',');
-						config.padding = new ccBMFontPadding { top = num(p[0]), right = num(p[1]), bottom = num(p[2]), left = num(p[3]) };
-					}
-					else if (tag == "common")
+					if (tag == "common")
 						config.lineHeight = num(v["lineHeight"]);
 					else if (tag == "page" && num(v["id"]) == 0)
 						config.texture = CCTextureCache.Shared.AddImage("/Application/" + folder + "/" + v["file"], false);
@@ -140,17 +134,12 @@ namespace lanritor
 			applyColor();
 		}
 
+		// A sprite of the glyph's rect in the page texture, its origin at its bottom-left corner
 		CCSprite glyph(CGRect r)
 		{
-			float w = _config.texture.TextureSizef.X;
-			float h = _config.texture.TextureSizef.Y;
-			CCSprite sprite = new CCSprite() { TextureInfo = _config.texture };
-			sprite.UV = new TRS(new Bounds2(
-				new Vector2(r.x / w, 1 - (r.y + r.height) / h),
-				new Vector2((r.x + r.width) / w, 1 - r.y / h)));
-			sprite.Quad = new TRS(new Bounds2(Vector2.Zero, new Vector2(r.width, r.height)));
-			sprite.width = r.width;
-			sprite.height = r.height;
+			Vector2 size = _config.texture.TextureSizef;
+			CCSprite sprite = new CCSprite() { TextureInfo = _config.texture, atlasW = size.X, atlasH = size.Y };
+			sprite.TexCoords = new ImageRect((int)r.x, (int)r.y, (int)r.width, (int)r.height);
 			return sprite;
 		}
 

@@ -6,7 +6,6 @@ namespace lanritor
 	public class FXFlickerEffect
 	{
 		public bool active;
-		public float from;
 		public float to;
 
 		float _value;
@@ -17,7 +16,7 @@ namespace lanritor
 
 		public float init(float from, float to, float speed, int count)
 		{
-			this.from = _start = _value = from;
+			_start = _value = from;
 			this.to = _end = to;
 			_speed = Math.Abs(speed);
 			_passes = count;

@@ -17,8 +17,8 @@ namespace lanritor
 
 		internal override void load(XElement e, float[] m, FXSvgParser parser)
 		{
-			float x = FXSvgParser.number(attributeValue("x"), 0), y = FXSvgParser.number(attributeValue("y"), 0);
-			float w = FXSvgParser.number(attributeValue("width"), 0), h = FXSvgParser.number(attributeValue("height"), 0);
+			float x = floatAttributeValue("x", 0), y = floatAttributeValue("y", 0);
+			float w = floatAttributeValue("width", 0), h = floatAttributeValue("height", 0);
 			path = Path.GetFileNameWithoutExtension((attributeValue("href") ?? "").Replace('\\', '/'));
 			pos = parser.map(m, x, y);
 			Vector2 c = parser.map(m, x + w * 0.5f, y + h * 0.5f);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Xml.Linq;
 using Sce.PlayStation.Core;
 
@@ -51,9 +50,7 @@ namespace lanritor
 
 		public float floatAttributeValue(string name, float def)
 		{
-			float f;
-			string v = attributeValue(name);
-			return v != null && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : def;
+			return FXSvgParser.number(attributeValue(name), def);
 		}
 
 		public bool hasAttribute(string name)
@@ -87,13 +84,8 @@ namespace lanritor
 		// "x,y" (or "x y") as written, Zero when absent or unreadable.
 		public Vector2 pointValue(string name)
 		{
-			string v = attributeValue(name);
-			if (v == null) return Vector2.Zero;
-			string[] p = v.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
-			float x, y;
-			if (p.Length < 2 || !float.TryParse(p[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
-			    || !float.TryParse(p[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y)) return Vector2.Zero;
-			return new Vector2(x, y);
+			List<float> p = FXSvgParser.numbers(attributeValue(name));
+			return p.Count < 2 ? Vector2.Zero : new Vector2(p[0], p[1]);
 		}
 
 		// Depth-first search of the descendants, in document order.

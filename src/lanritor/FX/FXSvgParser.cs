@@ -15,8 +15,9 @@ namespace lanritor
 		public static float pathMinAngle = 5.0f;     // degrees: a path point turning less than this is dropped
 		public static float pathCurvePoints = 10.0f; // points per curve or arc segment
 
-		static readonly Regex NumberRx = new Regex(@"[-+]?(?:\d+\.?\d*|\.\d+)(?:[eE][-+]?\d+)?");
-		static readonly Regex LeadingRx = new Regex(@"^\s*([-+]?(?:\d+\.?\d*|\.\d+)(?:[eE][-+]?\d+)?)");
+		internal const string Number = @"[-+]?(?:\d+\.?\d*|\.\d+)(?:[eE][-+]?\d+)?";
+		static readonly Regex NumberRx = new Regex(Number);
+		static readonly Regex LeadingRx = new Regex(@"^\s*(" + Number + ")");
 		static readonly Regex TransformRx = new Regex(@"(\w+)\s*\(([^)]*)\)");
 
 		float _flipY = 320;
@@ -102,6 +103,18 @@ namespace lanritor
 		{
 			Match match = s == null ? null : LeadingRx.Match(s);
 			return match != null && match.Success ? float.Parse(match.Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture) : def;
+		}
+
+		// Bounding box of the points (bottom-left origin); the points must not be empty.
+		internal static CGRect bounds(IList<Vector2> points)
+		{
+			float l = points[0].X, r = l, b = points[0].Y, t = b;
+			foreach (Vector2 p in points)
+			{
+				l = Math.Min(l, p.X); r = Math.Max(r, p.X);
+				b = Math.Min(b, p.Y); t = Math.Max(t, p.Y);
+			}
+			return new CGRect(l, b, r - l, t - b);
 		}
 
 		// "#rgb" / "#rrggbb" with the given alpha; "none" is transparent; anything else is black.

@@ -13,7 +13,7 @@ namespace lanritor
 	// Circles are Inkscape arcs (sodipodi:type="arc"): center/radius from sodipodi:cx, cy, rx.
 	public class FXSvgPath : FXSvgNode
 	{
-		static readonly Regex TokenRx = new Regex(@"[A-Za-z]|[-+]?(?:\d+\.?\d*|\.\d+)(?:[eE][-+]?\d+)?");
+		static readonly Regex TokenRx = new Regex("[A-Za-z]|" + FXSvgParser.Number);
 
 		public Vector2[] points = new Vector2[0];
 		public int pointsCount;
@@ -21,7 +21,6 @@ namespace lanritor
 		public Vector2[] directions = new Vector2[0]; // unit vectors points[i] -> points[i+1]
 		public CGRect bb;
 		public float strokeWidth;
-		public FXSvgColor strokeColor;
 		public bool closed;
 		public bool isCircle;
 		public Vector2 center;
@@ -34,8 +33,7 @@ namespace lanritor
 
 		internal override void load(XElement e, float[] m, FXSvgParser parser)
 		{
-			strokeWidth = FXSvgParser.number(attributeValue("stroke-width"), 1) * FXSvgParser.scale(m);
-			strokeColor = FXSvgParser.color(attributeValue("stroke"), floatAttributeValue("stroke-opacity", 1));
+			strokeWidth = floatAttributeValue("stroke-width", 1) * FXSvgParser.scale(m);
 			isCircle = attributeValue("sodipodi:type") == "arc";
 			if (isCircle)
 			{
@@ -62,14 +60,7 @@ namespace lanritor
 				directions[i] = d * (1 / distances[i]);
 			}
 
-			if (pointsCount == 0) return;
-			float l = points[0].X, r = l, b = points[0].Y, t = b;
-			foreach (Vector2 p in points)
-			{
-				l = Math.Min(l, p.X); r = Math.Max(r, p.X);
-				b = Math.Min(b, p.Y); t = Math.Max(t, p.Y);
-			}
-			bb = new CGRect(l, b, r - l, t - b);
+			if (pointsCount > 0) bb = FXSvgParser.bounds(points);
 		}
 
 		// Drops each inner point whose turn (from the last kept point) is below the angle whose cosine is minCos.

@@ -7,7 +7,7 @@ namespace lanritor
 	// second, default 30): back and forth on an open path, round and round on a closed one.
 	public class FXSvgPathMovement
 	{
-		public const float DEFAULT_SPEED = 30;
+		const float DEFAULT_SPEED = 30;
 
 		public Vector2 pos;
 		FXSvgPath _path;

@@ -1,4 +1,3 @@
-using System;
 using System.Xml.Linq;
 using Sce.PlayStation.Core;
 
@@ -11,16 +10,9 @@ namespace lanritor
 
 		internal override void load(XElement e, float[] m, FXSvgParser parser)
 		{
-			float x = FXSvgParser.number(attributeValue("x"), 0), y = FXSvgParser.number(attributeValue("y"), 0);
-			float w = FXSvgParser.number(attributeValue("width"), 0), h = FXSvgParser.number(attributeValue("height"), 0);
-			Vector2[] c = { parser.map(m, x, y), parser.map(m, x + w, y), parser.map(m, x, y + h), parser.map(m, x + w, y + h) };
-			float l = c[0].X, r = c[0].X, b = c[0].Y, t = c[0].Y;
-			foreach (Vector2 p in c)
-			{
-				l = Math.Min(l, p.X); r = Math.Max(r, p.X);
-				b = Math.Min(b, p.Y); t = Math.Max(t, p.Y);
-			}
-			rect = new CGRect(l, b, r - l, t - b);
+			float x = floatAttributeValue("x", 0), y = floatAttributeValue("y", 0);
+			float w = floatAttributeValue("width", 0), h = floatAttributeValue("height", 0);
+			rect = FXSvgParser.bounds(new Vector2[] { parser.map(m, x, y), parser.map(m, x + w, y), parser.map(m, x, y + h), parser.map(m, x + w, y + h) });
 		}
 	}
 }
