@@ -14,7 +14,9 @@ namespace lanritor
 		public bool SoundOff { get; set; }
 		public bool MusicOff { get; set; }
 		public bool AntigravityMode { get; set; }
-		public bool UnimitedHints { get; set; }
+		// the hints purchase: the store answers unpaid, so it is never read from the file; only a test may set it
+		[XmlIgnore]
+		public bool UnimitedHints { get; internal set; }
 		public SBUserStateBeforeExit UserStateBeforeExit { get; set; }
 		public List<SBLevelStatistic> Levels { get; set; } = new List<SBLevelStatistic>();
 

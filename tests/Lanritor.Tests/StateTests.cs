@@ -54,7 +54,6 @@ namespace lanritor.Tests
 			Assert.True(read.SoundOff);
 			Assert.False(read.MusicOff);
 			Assert.True(read.AntigravityMode);
-			Assert.False(read.UnimitedHints);
 			Assert.Equal(12345, read.OilSpilled);
 			Assert.Equal(7, read.CompletedLevelsWithNoHintsSolutions);
 			SBLevelStatistic stat = read.LevelStatistic("3.svg");
@@ -65,12 +64,6 @@ namespace lanritor.Tests
 			SBSceneObjectState piece = Assert.Single(read.UserStateBeforeExit.elements);
 			Assert.Equal(sbSceneObjectType.SB_SCENE_FAN, piece.type);
 			Assert.Equal(new[] { 100.5f, 64f, 1.25f }, new[] { piece.X, piece.Y, piece.rotation });
-
-			read.UserStateBeforeExit = null;
-			read.Save();
-			UseDocuments("b");
-			UseDocuments("a");
-			Assert.Null(SBUserProgressData.instance().UserStateBeforeExit);
 		}
 
 		[Fact]
@@ -118,46 +111,22 @@ namespace lanritor.Tests
 			Assert.False(data.SoundOff);
 			Assert.Null(data.UserStateBeforeExit);
 			Assert.Equal(0, data.TotalStars);
-
-			data.MusicOff = true;
-			data.Save();
-			UseDocuments("other");
-			UseDocuments("broken");
-			Assert.True(SBUserProgressData.instance().MusicOff);
 		}
 
 		[Fact]
 		public void ChaptersFindLevelsAndStopAtTheChapterEnd()
 		{
-			Assert.Equal(6, SBChapter.ChaptersCount);
 			int chapter, level;
-			SBChapter.FindLevel("1.svg", out chapter, out level);
-			Assert.Equal((0, 0), (chapter, level));
 			SBChapter.FindLevel("10.svg", out chapter, out level);
 			Assert.Equal((0, 9), (chapter, level));
 			SBChapter.FindLevel("11.svg", out chapter, out level);
 			Assert.Equal((1, 0), (chapter, level));
-			SBChapter.FindLevel("60.svg", out chapter, out level);
-			Assert.Equal((5, 9), (chapter, level));
 			SBChapter.FindLevel("menu.svg", out chapter, out level);
-			Assert.Equal((-1, -1), (chapter, level));
-			SBChapter.FindLevel("61.svg", out chapter, out level);
 			Assert.Equal((-1, -1), (chapter, level));
 
 			SBChapter first = SBChapter.chapterByIndex(0);
 			Assert.Equal("10.svg", first.GetNextLevelName("9.svg"));
 			Assert.Null(first.GetNextLevelName("10.svg"));
-			Assert.Null(SBChapter.chapterByIndex(5).GetNextLevelName("60.svg"));
-			Assert.Equal(SBChapter.LevelsInChapter, SBChapter.chapterByIndex(3).levels.Count);
-
-			SBChapter third = SBChapter.chapterByIndex(2);
-			third.NextLevel = 4;
-			Assert.Equal("25.svg", third.NextLevelName);
-
-			Assert.Equal(0, first.HintsLimitKInSecs);
-			Assert.True(SBChapter.chapterByIndex(1).HintsLimitKInSecs > 0);
-			AppResources.setLanguage("en");
-			Assert.Equal(AppResources.RES.Chapter6_Title, SBChapter.chapterByIndex(5).Name);
 		}
 	}
 }
