@@ -1,11 +1,10 @@
 // Stand-in for the PSM SDK (Sce.PlayStation.Core.Audio): files must exist; players play nothing but keep their state. Not Sony's code.
-using System;
 
 namespace Sce.PlayStation.Core.Audio
 {
 	public enum SoundStatus { Stopped, Playing }
 
-	public class Sound : IDisposable
+	public class Sound
 	{
 		public Sound(string path) { AppFiles.Find(path); }
 
@@ -13,7 +12,7 @@ namespace Sce.PlayStation.Core.Audio
 		public void Dispose() { }
 	}
 
-	public class SoundPlayer : IDisposable
+	public class SoundPlayer
 	{
 		internal SoundPlayer() { Volume = 1f; }
 
@@ -26,7 +25,7 @@ namespace Sce.PlayStation.Core.Audio
 		public void Dispose() { Stop(); }
 	}
 
-	public class Bgm : IDisposable
+	public class Bgm
 	{
 		public Bgm(string path) { AppFiles.Find(path); }
 
@@ -34,18 +33,15 @@ namespace Sce.PlayStation.Core.Audio
 		public void Dispose() { }
 	}
 
-	public enum BgmStatus { Stopped, Playing }
-
-	public class BgmPlayer : IDisposable
+	public class BgmPlayer
 	{
 		internal BgmPlayer() { Volume = 1f; }
 
-		public BgmStatus Status { get; private set; }
 		public bool Loop { get; set; }
 		public float Volume { get; set; }
 
-		public void Play() { Status = BgmStatus.Playing; }
-		public void Stop() { Status = BgmStatus.Stopped; }
-		public void Dispose() { Stop(); }
+		public void Play() { }
+		public void Stop() { }
+		public void Dispose() { }
 	}
 }

@@ -42,8 +42,8 @@ namespace Sce.PlayStation.Core
 
 	public struct Vector4
 	{
-		public float X;
-		public float Y;
+		internal float X;
+		internal float Y;
 		public float Z;
 		public float W;
 

@@ -29,10 +29,7 @@ namespace Sce.PlayStation.Core.Environment
 			{
 				string line = _reader.ReadLine();
 				if (line == null)
-				{
-					GamePad.data = new GamePadData();
 					return false;
-				}
 				string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 				string cmd = w.Length > 0 ? w[0] : "";
 				if (cmd == "wait")

@@ -16,7 +16,6 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		public bool Visible { get; set; } = true;
 		public int Order { get; private set; }
 		public List<Node> Children { get; } = new List<Node>();
-		public Node Parent { get; private set; }
 
 		public void AddChild(Node child)
 		{
@@ -26,7 +25,6 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		// Children stay sorted by order; equal orders keep the order they were added in.
 		public void AddChild(Node child, int order)
 		{
-			child.Parent = this;
 			child.Order = order;
 			int i = Children.Count;
 			while (i > 0 && Children[i - 1].Order > order)
@@ -36,8 +34,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 
 		public void RemoveChild(Node child, bool do_cleanup)
 		{
-			if (Children.Remove(child))
-				child.Parent = null;
+			Children.Remove(child);
 			if (do_cleanup)
 				child.Cleanup();
 		}
@@ -73,7 +70,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		// Removes the node's (and its children's) scheduled updates.
 		public virtual void Cleanup()
 		{
-			Base.Scheduler.Instance?.Unschedule(this);
+			Base.Scheduler.Instance.Unschedule(this);
 			foreach (Node child in Children.ToArray())
 				child.Cleanup();
 		}

@@ -59,14 +59,14 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D.Base
 		}
 	}
 
-	public class TextureInfo : IDisposable
+	public class TextureInfo
 	{
 		public Texture2D Texture { get; private set; }
 		public Vector2 TextureSizef { get { return new Vector2(Texture.Width, Texture.Height); } }
 
 		public TextureInfo(Texture2D texture) { Texture = texture; }
 
-		public void Dispose() { Texture.Dispose(); }
+		public void Dispose() { }
 	}
 
 	public struct BlendMode
@@ -106,16 +106,18 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D.Base
 	{
 		public static Scheduler Instance { get; internal set; }
 
-		private class Entry { public Node Target; public int Priority; public bool Paused; }
+		private class Entry { public Node Target; public int Priority; }
 		private readonly List<Entry> _entries = new List<Entry>();
 
 		public void ScheduleUpdateForTarget(Node target, int priority, bool paused)
 		{
 			Unschedule(target);
+			if (paused)
+				return;  // nothing resumes a paused target
 			int i = _entries.Count;
 			while (i > 0 && _entries[i - 1].Priority > priority)
 				i--;
-			_entries.Insert(i, new Entry { Target = target, Priority = priority, Paused = paused });
+			_entries.Insert(i, new Entry { Target = target, Priority = priority });
 		}
 
 		internal void Unschedule(Node target)
@@ -126,7 +128,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D.Base
 		internal void Update(float dt)
 		{
 			foreach (Entry e in _entries.ToArray())
-				if (!e.Paused && _entries.Contains(e))
+				if (_entries.Contains(e))
 					e.Target.Update(dt);
 		}
 	}

@@ -36,28 +36,23 @@ namespace Sce.PlayStation.Core.Graphics
 		public void DrawArrays(DrawMode mode, int first, int count) { }
 	}
 
-	public class Texture2D : IDisposable
+	public class Texture2D
 	{
-		public int Width { get; private set; }
-		public int Height { get; private set; }
+		internal int Width { get; private set; }
+		internal int Height { get; private set; }
 
 		public Texture2D(string path, bool mipmap)
 		{
 			using (var stream = System.IO.File.OpenRead(AppFiles.Find(path)))
 			{
-				ImageInfo? info = stream.Length == 0 ? null : ImageInfo.FromStream(stream);
-				if (info != null)
-				{
-					Width = info.Value.Width;
-					Height = info.Value.Height;
-				}
+				ImageInfo info = ImageInfo.FromStream(stream).Value;
+				Width = info.Width;
+				Height = info.Height;
 			}
 		}
-
-		public void Dispose() { }
 	}
 
-	public class ShaderProgram : IDisposable
+	public class ShaderProgram
 	{
 		public ShaderProgram(string path) { AppFiles.Find(path); }
 

@@ -1,5 +1,4 @@
 // Stand-in for the PSM SDK (Sce.PlayStation.Core.Imaging); PNG decoding is StbImageSharp's. Not Sony's code.
-using System;
 using System.IO;
 using Sce.PlayStation.Core;
 using StbImageSharp;
@@ -21,10 +20,10 @@ namespace Sce.PlayStation.Core.Imaging
 		public int Width;
 		public int Height;
 
-		public ImageSize(int width, int height) { Width = width; Height = height; }
+		internal ImageSize(int width, int height) { Width = width; Height = height; }
 	}
 
-	public class Image : IDisposable
+	public class Image
 	{
 		private byte[] _file;
 		private byte[] _pixels;
@@ -34,15 +33,13 @@ namespace Sce.PlayStation.Core.Imaging
 		public Image(string path)
 		{
 			_file = File.ReadAllBytes(AppFiles.Find(path));
-			ImageInfo? info = _file.Length == 0 ? null : ImageInfo.FromStream(new MemoryStream(_file));
-			if (info != null)
-				Size = new ImageSize(info.Value.Width, info.Value.Height);
+			ImageInfo info = ImageInfo.FromStream(new MemoryStream(_file)).Value;
+			Size = new ImageSize(info.Width, info.Height);
 		}
 
 		public void Decode()
 		{
-			_pixels = Size.Width == 0 ? new byte[0]
-				: ImageResult.FromMemory(_file, ColorComponents.RedGreenBlueAlpha).Data;
+			_pixels = ImageResult.FromMemory(_file, ColorComponents.RedGreenBlueAlpha).Data;
 		}
 
 		public byte[] ToBuffer()

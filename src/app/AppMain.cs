@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Environment;
@@ -14,7 +13,6 @@ namespace lanritor
 		public static void Main(string[] args)
 		{
 			SETTINGS.DocumentsPath = Path.Combine(Directory.GetCurrentDirectory(), "Documents") + "/";
-			Directory.CreateDirectory(SETTINGS.DocumentsPath);
 			Run();
 		}
 
