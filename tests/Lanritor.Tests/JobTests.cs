@@ -90,9 +90,13 @@ namespace lanritor.Tests
 			Assert.Equal(new[] { "SBChaptersScene", "SBLevelSelectionScene", "SBChaptersScene", "SBLoadingLevelScene", "SBLevelScene" },
 				Scenes(Run(_docs, script)).Skip(2));
 
+			// chapter 1 finished: chapter 2 opens in the full game and stays locked in the trial
 			Progress(_docs, 10, 10, 3);
-			List<string> output = Run(_docs, ToMenu + "press Cross\nwait 5\npress Right\nwait 30\npress Cross\nwait 5\npress Cross\nwait 20\n");
-			Assert.Equal("11.svg", Loads(output).Last());
+			string toChapter2 = ToMenu + "press Cross\nwait 5\npress Right\nwait 30\npress Cross\nwait 5\npress Cross\nwait 20\n";
+			Assert.Equal("11.svg", Loads(Run(_docs, toChapter2)).Last());
+			SBShared.IsTrial = true;
+			Progress(_docs, 1, 0, 0);   // no level open at the last exit
+			Assert.Equal(new[] { "menu.svg" }, Loads(Run(_docs, toChapter2)));
 		}
 
 		[Fact]
