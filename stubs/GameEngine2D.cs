@@ -158,9 +158,9 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		private Director(GraphicsContext context) { GL = new GraphicsContextAlpha(context); }
 
 		// Each call starts afresh (a new Director and Scheduler), so a process can run the game more than once.
-		public static void Initialize(uint sprites_capacity = 500, uint draw_helpers_capacity = 400, GraphicsContext context = null)
+		public static void Initialize(uint sprites_capacity, uint draw_helpers_capacity, GraphicsContext context)
 		{
-			Instance = new Director(context ?? new GraphicsContext());
+			Instance = new Director(context);
 			Base.Scheduler.Instance = new Base.Scheduler();
 		}
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Input;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Xunit;
@@ -48,7 +49,7 @@ namespace lanritor.Tests
 					catch (Exception e)
 					{
 						failures.Add((antigravity ? "ag/" : "") + name + ": " + e);
-						Director.Initialize();  // a scene that failed half-built stays scheduled
+						Director.Initialize(500, 400, new GraphicsContext());  // a scene that failed half-built stays scheduled
 					}
 				}
 			}
