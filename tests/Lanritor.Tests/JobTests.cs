@@ -151,6 +151,7 @@ namespace lanritor.Tests
 			Run(_docs, ToLevel + HintButton + HintButton);
 			Assert.Equal(2, Restart(_docs).UserStateBeforeExit.usedHints);
 
+			SBShared.IsTrial = false;   // chapter 2 is behind the trial lock
 			Progress(_docs, 1, 0, 0, "12.svg");
 			Run(_docs, ToLevel + HintButton + HintButton);
 			Assert.Equal(1, Restart(_docs).UserStateBeforeExit.usedHints);
