@@ -1,4 +1,9 @@
-// Stand-in for the PSM SDK (Sce.PlayStation.Core.Audio): files must exist; players play nothing but keep their state. Not Sony's code.
+// Stand-in for the PSM SDK (Sce.PlayStation.Core.Audio): files must exist; players play nothing but keep their state
+// (a sound that does not loop stops once its length has passed on the Director's clock). Not Sony's code.
+using System;
+using System.IO;
+using System.Text;
+using Sce.PlayStation.HighLevel.GameEngine2D;
 
 namespace Sce.PlayStation.Core.Audio
 {
@@ -6,22 +11,38 @@ namespace Sce.PlayStation.Core.Audio
 
 	public class Sound
 	{
-		public Sound(string path) { AppFiles.Find(path); }
+		private readonly double _length;
 
-		public SoundPlayer CreatePlayer() { return new SoundPlayer(); }
+		// the length in seconds from the WAV header: data bytes / bytes per second
+		public Sound(string path)
+		{
+			byte[] b = File.ReadAllBytes(AppFiles.Find(path));
+			for (int i = 12; i + 8 <= b.Length; i += 8 + BitConverter.ToInt32(b, i + 4))
+				if (Encoding.ASCII.GetString(b, i, 4) == "data")
+					_length = (double)BitConverter.ToInt32(b, i + 4) / BitConverter.ToInt32(b, 28);
+		}
+
+		public SoundPlayer CreatePlayer() { return new SoundPlayer(_length); }
 		public void Dispose() { }
 	}
 
 	public class SoundPlayer
 	{
-		internal SoundPlayer() { Volume = 1f; }
+		private readonly double _length;
+		private double _end;
+		private bool _playing;
 
-		public SoundStatus Status { get; private set; }
+		internal SoundPlayer(double length) { _length = length; Volume = 1f; }
+
+		public SoundStatus Status
+		{
+			get { return _playing && (Loop || Director.Clock < _end) ? SoundStatus.Playing : SoundStatus.Stopped; }
+		}
 		public bool Loop { get; set; }
 		public float Volume { get; set; }
 
-		public void Play() { Status = SoundStatus.Playing; }
-		public void Stop() { Status = SoundStatus.Stopped; }
+		public void Play() { _playing = true; _end = Director.Clock + _length; }
+		public void Stop() { _playing = false; }
 		public void Dispose() { Stop(); }
 	}
 

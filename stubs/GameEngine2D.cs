@@ -151,6 +151,9 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 
 		private Scene _next;
 
+		// seconds of game time: 1/60 s a frame
+		internal static double Clock;
+
 		public GraphicsContextAlpha GL { get; private set; }
 		public SpriteRenderer SpriteRenderer { get; } = new SpriteRenderer();
 		public Scene CurrentScene { get; private set; }
@@ -186,6 +189,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 				old?.OnExit();
 				RunWithScene(next, true);
 			}
+			Clock += 1.0 / 60;
 			Base.Scheduler.Instance.Update(1f / 60f);
 		}
 

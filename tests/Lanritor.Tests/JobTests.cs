@@ -206,7 +206,18 @@ namespace lanritor.Tests
 			data.Save();
 			Run(_docs, ToMenu);
 			Assert.True(SBSounds.musicPlayed());
-			Assert.NotEqual(-1, SBSounds.play(sbSoundTypes.SOUND_TAP));
+			int first = SBSounds.play(sbSoundTypes.SOUND_TAP);
+			Assert.NotEqual(-1, first);
+			// a second after, the tap has ended: the next play frees its player
+			for (int i = 0; i < 60; i++)
+				Sce.PlayStation.HighLevel.GameEngine2D.Director.Instance.Update();
+			SBSounds.play(sbSoundTypes.SOUND_TAP);
+			System.IO.TextWriter oldOut = Console.Out;
+			System.IO.StringWriter players = new System.IO.StringWriter();
+			Console.SetOut(players);
+			SBSounds.PrintSounds();
+			Console.SetOut(oldOut);
+			Assert.DoesNotContain("Player: " + first + "\n", players.ToString());
 		}
 
 		[Fact]
