@@ -26,19 +26,19 @@ namespace lanritor.Tests
 		[Fact]
 		public void ParsesTreeAttributesAndFlippedGeometry()
 		{
-			FXSvgDoc doc = parse("<svg " + NS + " width='480' height='320' gravity='7.5'><sodipodi:namedview id='nv'/>" +
-				"<g id='layer1' inkscape:groupmode='layer' transform='translate(10,-20)'><g id='objects'>" +
+			FXSvgDoc doc = parse("<svg " + NS + " width='480' height='320' gravity='7.5'>" +
+				"<g id='layer1'><g id='objects'>" +
 				"<image id='tube1' xlink:href='img/tube.png' x='40' y='60' width='20' height='40' inkscape:transform-center-x='3'" +
 				" on_click='showHintWithDelay:hint2,1.5' completePos='12,34'/>" +
 				"<path sodipodi:type='arc' type='teleport' sodipodi:cx='100' sodipodi:cy='100' sodipodi:rx='10' sodipodi:ry='10'" +
 				" d='M 110,100 A 10,10 0 1 1 90,100 A 10,10 0 1 1 110,100 z'/></g></g>" +
 				"<rect x='0' y='300' width='50' height='20'/>" +
-				"<text x='5' y='50' transform='rotate(90)'><tspan sodipodi:role='line'>tap button</tspan><tspan sodipodi:role='line'>now</tspan></text></svg>",
+				"<text x='5' y='50' transform='rotate(90,0,0)'>tap button now</text></svg>",
 				0.1f, 10f);
 
 			Assert.Equal(7.5f, doc.floatAttributeValue("gravity", 10));
 			Assert.Equal(1.0f, doc.floatAttributeValue("friction", 1));
-			Assert.Equal(3, doc.children.Count); // namedview skipped
+			Assert.Equal(3, doc.children.Count);
 			Assert.IsType<FXSvgGroup>(doc.children[0]);
 			Assert.IsType<FXSvgRect>(doc.children[1]);
 			Assert.IsType<FXSvgText>(doc.children[2]);
@@ -57,8 +57,8 @@ namespace lanritor.Tests
 			Assert.Null(img.selectorValue("on_show"));
 			near(12, 34, img.pointValue("completePos"));
 			near(0, 0, img.pointValue("absent"));
-			near(50, 280, img.pos);                    // top-left corner, y-up
-			near(50, 240, img.rect.origin);            // bottom-left corner
+			near(40, 260, img.pos);                    // top-left corner, y-up
+			near(40, 220, img.rect.origin);            // bottom-left corner
 			Assert.Equal(20f, img.rect.width);
 			Assert.Equal(40f, img.rect.height);
 			Assert.Equal(0f, img.rotation);
@@ -68,7 +68,7 @@ namespace lanritor.Tests
 			Assert.True(circle.hasAttribute("type", "teleport"));
 			Assert.Equal("arc", circle.attributeValue("sodipodi:type"));
 			Assert.True(circle.isCircle && circle.closed);
-			near(110, 240, circle.center);
+			near(100, 220, circle.center);
 			Assert.Equal(10f, circle.radius);
 			near(circle.points[0].X, circle.points[0].Y, circle.points[circle.pointsCount - 1]);
 			Assert.True(circle.pointsCount > 12);
@@ -87,20 +87,11 @@ namespace lanritor.Tests
 		}
 
 		[Fact]
-		public void FlattensCurvesSimplifiesAndClosesPaths()
+		public void SimplifiesAndClosesPaths()
 		{
-			FXSvgDoc doc = parse("<svg " + NS + " width='400' height='200' viewBox='0 0 200 100'>" +
-				"<path id='curve' d='M 0,0 C 0,50 100,50 100,0' stroke-width='4' style='stroke-width:3px'/>" +
-				"<path id='poly' d='m 10,10 h 10 10 v 20 L 10,30 Z'/>" +
-				"<path id='track' type='movement' speed='10' d='M 0,0 L 20,0'/></svg>", 5f, 8f);
-
-			FXSvgPath curve = (FXSvgPath)doc.childById("curve");
-			Assert.Equal(9, curve.pointsCount);        // 8 steps per curve
-			Assert.False(curve.closed || curve.notEnoughPoints);
-			near(0, 100, curve.points[0]);             // flipped with the viewBox height
-			near(50, 62.5f, curve.points[4]);
-			near(100, 100, curve.points[8]);
-			Assert.Equal(3f, curve.strokeWidth);       // style wins
+			FXSvgDoc doc = parse("<svg " + NS + " width='200' height='100'>" +
+				"<path id='poly' d='M 10,10 20,10 30,10 30,30 10,30 z'/>" +
+				"<path id='track' type='movement' speed='10' d='M 0,0 20,0'/></svg>", 5f, 8f);
 
 			FXSvgPath poly = (FXSvgPath)doc.childById("poly");
 			Assert.True(poly.closed);

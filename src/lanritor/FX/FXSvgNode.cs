@@ -13,7 +13,7 @@ namespace lanritor
 		Dictionary<string, string> _attributes = new Dictionary<string, string>();
 
 		// Reads the element's attributes: "prefix:name" and "name" for namespaced ones (a bare attribute
-		// wins the plain name, e.g. the project's type over sodipodi:type), then the style declarations.
+		// wins the plain name, e.g. the project's type over sodipodi:type).
 		internal void setAttributes(XElement e)
 		{
 			foreach (XAttribute a in e.Attributes())
@@ -24,15 +24,6 @@ namespace lanritor
 				string prefix = e.GetPrefixOfNamespace(a.Name.Namespace);
 				if (prefix != null) _attributes[prefix + ":" + name] = a.Value;
 				if (e.Attribute(name) == null) _attributes[name] = a.Value;
-			}
-			string style = attributeValue("style");
-			if (style != null)
-			{
-				foreach (string decl in style.Split(';'))
-				{
-					int i = decl.IndexOf(':');
-					if (i > 0) _attributes[decl.Substring(0, i).Trim()] = decl.Substring(i + 1).Trim();
-				}
 			}
 			nodeID = attributeValue("id") ?? "";
 		}

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
-using System.Xml;
 using System.Xml.Linq;
 using Sce.PlayStation.Core;
 
@@ -18,7 +17,7 @@ namespace lanritor
 		internal const string Number = @"[-+]?(?:\d+\.?\d*|\.\d+)(?:[eE][-+]?\d+)?";
 		static readonly Regex NumberRx = new Regex(Number);
 		static readonly Regex LeadingRx = new Regex(@"^\s*(" + Number + ")");
-		static readonly Regex TransformRx = new Regex(@"(\w+)\s*\(([^)]*)\)");
+		static readonly Regex TransformRx = new Regex(@"rotate\s*\(([^)]*)\)");
 
 		float _flipY = 320;
 
@@ -33,13 +32,9 @@ namespace lanritor
 
 		public FXSvgDoc Parse(Stream stream)
 		{
-			XmlReaderSettings settings = new XmlReaderSettings();
-			settings.DtdProcessing = DtdProcessing.Ignore;
-			XElement root = XDocument.Load(XmlReader.Create(stream, settings)).Root;
+			XElement root = XDocument.Load(stream).Root;
 
 			_flipY = number((string)root.Attribute("height"), 320);
-			List<float> viewBox = numbers((string)root.Attribute("viewBox"));
-			if (viewBox.Count == 4) _flipY = viewBox[1] + viewBox[3];
 
 			return build(root, new float[] { 1, 0, 0, 1, 0, 0 }) as FXSvgDoc;
 		}
@@ -84,11 +79,6 @@ namespace lanritor
 			return (float)Math.Atan2(m[1], m[0]);
 		}
 
-		internal static float scale(float[] m)
-		{
-			return (float)Math.Sqrt(Math.Abs(m[0] * m[3] - m[1] * m[2]));
-		}
-
 		internal static List<float> numbers(string s)
 		{
 			List<float> list = new List<float>();
@@ -117,16 +107,13 @@ namespace lanritor
 			return new CGRect(l, b, r - l, t - b);
 		}
 
-		// "#rgb" / "#rrggbb" with the given alpha; "none" is transparent; anything else is black.
+		// "#rrggbb" with the given alpha; anything else is black.
 		internal static FXSvgColor color(string v, float alpha)
 		{
 			FXSvgColor c = new FXSvgColor();
-			c.a = v == "none" ? 0 : alpha;
-			if (v == null || !v.StartsWith("#")) return c;
-			string h = v.Substring(1);
-			if (h.Length == 3) h = new string(new char[] { h[0], h[0], h[1], h[1], h[2], h[2] });
+			c.a = alpha;
 			int rgb;
-			if (h.Length == 6 && int.TryParse(h, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out rgb))
+			if (v != null && v.StartsWith("#") && int.TryParse(v.Substring(1), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out rgb))
 			{
 				c.r = ((rgb >> 16) & 255) / 255f;
 				c.g = ((rgb >> 8) & 255) / 255f;
@@ -144,36 +131,17 @@ namespace lanritor
 				m1[0] * m2[4] + m1[2] * m2[5] + m1[4], m1[1] * m2[4] + m1[3] * m2[5] + m1[5] };
 		}
 
-		// translate, matrix, rotate (degrees, optional centre) and scale, composed left to right.
+		// rotate(degrees, cx, cy), as the levels have it.
 		static float[] transform(string s)
 		{
 			float[] m = { 1, 0, 0, 1, 0, 0 };
 			if (s == null) return m;
 			foreach (Match t in TransformRx.Matches(s))
 			{
-				List<float> v = numbers(t.Groups[2].Value);
-				float[] n = { 1, 0, 0, 1, 0, 0 };
-				switch (t.Groups[1].Value)
-				{
-				case "matrix":
-					if (v.Count == 6) n = v.ToArray();
-					break;
-				case "translate":
-					n[4] = v.Count > 0 ? v[0] : 0;
-					n[5] = v.Count > 1 ? v[1] : 0;
-					break;
-				case "scale":
-					n[0] = v.Count > 0 ? v[0] : 1;
-					n[3] = v.Count > 1 ? v[1] : n[0];
-					break;
-				case "rotate":
-					double a = (v.Count > 0 ? v[0] : 0) * Math.PI / 180;
-					float cos = (float)Math.Cos(a), sin = (float)Math.Sin(a);
-					float cx = v.Count > 2 ? v[1] : 0, cy = v.Count > 2 ? v[2] : 0;
-					n = new float[] { cos, sin, -sin, cos, cx - cos * cx + sin * cy, cy - sin * cx - cos * cy };
-					break;
-				}
-				m = multiply(m, n);
+				List<float> v = numbers(t.Groups[1].Value);
+				double a = v[0] * Math.PI / 180;
+				float cos = (float)Math.Cos(a), sin = (float)Math.Sin(a), cx = v[1], cy = v[2];
+				m = multiply(m, new float[] { cos, sin, -sin, cos, cx - cos * cx + sin * cy, cy - sin * cx - cos * cy });
 			}
 			return m;
 		}

@@ -7,8 +7,8 @@ using Sce.PlayStation.Core;
 
 namespace lanritor
 {
-	// <path>: d (M L H V C A Z, absolute and relative) flattened into a polyline in game space. Curves and arcs
-	// give FXSvgParser.pathCurvePoints points each; points turning less than pathMinAngle degrees and zero-length
+	// <path>: d (M with its line-tos, A, z, absolute) flattened into a polyline in game space. Arcs give
+	// FXSvgParser.pathCurvePoints points each; points turning less than pathMinAngle degrees and zero-length
 	// steps are dropped (first and last kept). A z appends the subpath's start point and makes the path closed.
 	// Circles are Inkscape arcs (sodipodi:type="arc"): center/radius from sodipodi:cx, cy, rx.
 	public class FXSvgPath : FXSvgNode
@@ -33,12 +33,12 @@ namespace lanritor
 
 		internal override void load(XElement e, float[] m, FXSvgParser parser)
 		{
-			strokeWidth = floatAttributeValue("stroke-width", 1) * FXSvgParser.scale(m);
+			strokeWidth = floatAttributeValue("stroke-width", 1);
 			isCircle = attributeValue("sodipodi:type") == "arc";
 			if (isCircle)
 			{
 				center = parser.map(m, floatAttributeValue("sodipodi:cx", 0), floatAttributeValue("sodipodi:cy", 0));
-				radius = floatAttributeValue("sodipodi:rx", 0) * FXSvgParser.scale(m);
+				radius = floatAttributeValue("sodipodi:rx", 0);
 			}
 
 			List<Vector2> pts = new List<Vector2>();
@@ -90,48 +90,25 @@ namespace lanritor
 			while (i < tokens.Count)
 			{
 				if (char.IsLetter(tokens[i].Value[0])) cmd = tokens[i++].Value[0];
-				bool rel = char.IsLower(cmd);
-				float ox = rel ? cx : 0, oy = rel ? cy : 0;
-				switch (char.ToUpperInvariant(cmd))
+				switch (cmd)
 				{
-				case 'Z':
+				case 'z':
 					closed = true;
 					cx = sx; cy = sy;
-					pts.Add(new Vector2(sx, sy));
-					cmd = '?'; // numbers after z are skipped
-					continue;
+					break;
 				case 'M':
-					cx = sx = ox + next(); cy = sy = oy + next();
-					cmd = rel ? 'l' : 'L'; // further pairs are line-tos
+					cx = sx = next(); cy = sy = next();
+					cmd = 'L'; // further pairs are line-tos
 					break;
 				case 'L':
-					cx = ox + next(); cy = oy + next();
-					break;
-				case 'H':
-					cx = ox + next();
-					break;
-				case 'V':
-					cy = oy + next();
-					break;
-				case 'C':
-					float x1 = ox + next(), y1 = oy + next(), x2 = ox + next(), y2 = oy + next(), x = ox + next(), y = oy + next();
-					for (int k = 1; k < n; k++)
-					{
-						float t = (float)k / n, u = 1 - t;
-						pts.Add(new Vector2(u * u * u * cx + 3 * u * u * t * x1 + 3 * u * t * t * x2 + t * t * t * x,
-						                    u * u * u * cy + 3 * u * u * t * y1 + 3 * u * t * t * y2 + t * t * t * y));
-					}
-					cx = x; cy = y;
+					cx = next(); cy = next();
 					break;
 				case 'A':
 					float rx = next(), ry = next(), phi = next(), large = next(), sweep = next();
-					float ax = ox + next(), ay = oy + next();
-					arc(pts, cx, cy, Math.Abs(rx), Math.Abs(ry), phi, large != 0, sweep != 0, ax, ay, n);
+					float ax = next(), ay = next();
+					arc(pts, cx, cy, rx, ry, phi, large != 0, sweep != 0, ax, ay, n);
 					cx = ax; cy = ay;
 					break;
-				default: // unsupported command: skip its numbers
-					i++;
-					continue;
 				}
 				pts.Add(new Vector2(cx, cy));
 			}
