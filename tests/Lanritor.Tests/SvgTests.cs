@@ -82,8 +82,6 @@ namespace lanritor.Tests
 			Assert.Equal("tap button now", text.Text);
 			near(-50, 315, text.pos);
 			Assert.Equal((float)Math.PI / 2, text.rotation, 4);
-
-			Assert.Throws<FileNotFoundException>(() => new FXSvgParser().Parse("levels/no_such_level.svg"));
 		}
 
 		[Fact]

@@ -12,20 +12,18 @@ namespace lanritor
 		public CGRect rect;
 		public Vector2 pos;
 		public float rotation;
-		public FXSvgColor color;
-		public FXSvgColor strokeColor;
+		public FXSvgColor color;       // SBTube and FXObjectDefinition copy these; no level gives a fill or
+		public FXSvgColor strokeColor; // a stroke, and nothing draws with them, so they stay unset
 
 		internal override void load(XElement e, float[] m, FXSvgParser parser)
 		{
 			float x = floatAttributeValue("x", 0), y = floatAttributeValue("y", 0);
 			float w = floatAttributeValue("width", 0), h = floatAttributeValue("height", 0);
-			path = Path.GetFileNameWithoutExtension((attributeValue("href") ?? "").Replace('\\', '/'));
+			path = Path.GetFileNameWithoutExtension(attributeValue("href"));
 			pos = parser.map(m, x, y);
 			Vector2 c = parser.map(m, x + w * 0.5f, y + h * 0.5f);
 			rect = new CGRect(c.X - w * 0.5f, c.Y - h * 0.5f, w, h);
 			rotation = FXSvgParser.rotation(m);
-			color = FXSvgParser.color(attributeValue("fill"), floatAttributeValue("fill-opacity", 1));
-			strokeColor = FXSvgParser.color(attributeValue("stroke"), floatAttributeValue("stroke-opacity", 1));
 		}
 	}
 }

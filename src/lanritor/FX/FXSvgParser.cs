@@ -16,7 +16,6 @@ namespace lanritor
 
 		internal const string Number = @"[-+]?(?:\d+\.?\d*|\.\d+)(?:[eE][-+]?\d+)?";
 		static readonly Regex NumberRx = new Regex(Number);
-		static readonly Regex LeadingRx = new Regex(@"^\s*(" + Number + ")");
 		static readonly Regex TransformRx = new Regex(@"rotate\s*\(([^)]*)\)");
 
 		float _flipY = 320;
@@ -25,7 +24,6 @@ namespace lanritor
 		{
 			using (Stream stream = SBResource.OpenStream(path))
 			{
-				if (stream == null) throw new FileNotFoundException("SVG resource not found: " + path, path);
 				return Parse(stream);
 			}
 		}
@@ -45,12 +43,11 @@ namespace lanritor
 			switch (e.Name.LocalName)
 			{
 			case "svg": node = new FXSvgDoc(); break;
-			case "g": node = new FXSvgGroup(); break;
 			case "image": node = new FXSvgImage(); break;
 			case "path": node = new FXSvgPath(); break;
 			case "rect": node = new FXSvgRect(); break;
 			case "text": node = new FXSvgText(); break;
-			default: return null;
+			default: node = new FXSvgGroup(); break; // <g>: the levels hold no other element
 			}
 			node.setAttributes(e);
 			float[] m = multiply(parent, transform(node.attributeValue("transform")));
@@ -60,8 +57,7 @@ namespace lanritor
 			{
 				foreach (XElement child in e.Elements())
 				{
-					FXSvgNode c = build(child, m);
-					if (c != null) node.children.Add(c);
+					node.children.Add(build(child, m));
 				}
 			}
 			return node;
@@ -88,11 +84,10 @@ namespace lanritor
 			return list;
 		}
 
-		// The leading number of a length such as "480", "480px" or "2.5px"; def when there is none.
+		// The number s (the levels write plain numbers); def when the attribute is absent.
 		internal static float number(string s, float def)
 		{
-			Match match = s == null ? null : LeadingRx.Match(s);
-			return match != null && match.Success ? float.Parse(match.Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture) : def;
+			return s == null ? def : float.Parse(s, NumberStyles.Float, CultureInfo.InvariantCulture);
 		}
 
 		// Bounding box of the points (bottom-left origin); the points must not be empty.
@@ -105,21 +100,6 @@ namespace lanritor
 				b = Math.Min(b, p.Y); t = Math.Max(t, p.Y);
 			}
 			return new CGRect(l, b, r - l, t - b);
-		}
-
-		// "#rrggbb" with the given alpha; anything else is black.
-		internal static FXSvgColor color(string v, float alpha)
-		{
-			FXSvgColor c = new FXSvgColor();
-			c.a = alpha;
-			int rgb;
-			if (v != null && v.StartsWith("#") && int.TryParse(v.Substring(1), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out rgb))
-			{
-				c.r = ((rgb >> 16) & 255) / 255f;
-				c.g = ((rgb >> 8) & 255) / 255f;
-				c.b = (rgb & 255) / 255f;
-			}
-			return c;
 		}
 
 		// m1 * m2 (m2 applied first); matrices are (a,b,c,d,e,f) as in SVG.

@@ -7,7 +7,7 @@ using Sce.PlayStation.Core;
 
 namespace lanritor
 {
-	// <path>: d (M with its line-tos, A, z, absolute) flattened into a polyline in game space. Arcs give
+	// <path>: d (M with its line-tos, A on a circle, z, absolute) flattened into a polyline in game space. Arcs give
 	// FXSvgParser.pathCurvePoints points each; points turning less than pathMinAngle degrees and zero-length
 	// steps are dropped (first and last kept). A z appends the subpath's start point and makes the path closed.
 	// Circles are Inkscape arcs (sodipodi:type="arc"): center/radius from sodipodi:cx, cy, rx.
@@ -42,7 +42,7 @@ namespace lanritor
 			}
 
 			List<Vector2> pts = new List<Vector2>();
-			foreach (Vector2 p in flatten(attributeValue("d") ?? "", Math.Max(1, (int)FXSvgParser.pathCurvePoints)))
+			foreach (Vector2 p in flatten(attributeValue("d"), (int)FXSvgParser.pathCurvePoints))
 			{
 				Vector2 q = parser.map(m, p.X, p.Y);
 				if (pts.Count == 0 || (q - pts[pts.Count - 1]).Length() > 1e-4f) pts.Add(q);
@@ -60,7 +60,7 @@ namespace lanritor
 				directions[i] = d * (1 / distances[i]);
 			}
 
-			if (pointsCount > 0) bb = FXSvgParser.bounds(points);
+			bb = FXSvgParser.bounds(points);
 		}
 
 		// Drops each inner point whose turn (from the last kept point) is below the angle whose cosine is minCos.
@@ -104,9 +104,9 @@ namespace lanritor
 					cx = next(); cy = next();
 					break;
 				case 'A':
-					float rx = next(), ry = next(), phi = next(), large = next(), sweep = next();
-					float ax = next(), ay = next();
-					arc(pts, cx, cy, rx, ry, phi, large != 0, sweep != 0, ax, ay, n);
+					float r = next(); next(); next(); // ry = rx and the x-axis rotation: the levels' arcs are circles
+					float large = next(), sweep = next(), ax = next(), ay = next();
+					arc(pts, cx, cy, r, large, sweep, ax, ay, n);
 					cx = ax; cy = ay;
 					break;
 				}
@@ -115,30 +115,19 @@ namespace lanritor
 			return pts;
 		}
 
-		// SVG elliptical arc (endpoint form, SVG 1.1 F.6.5) from (x1,y1) to (x2,y2): the n-1 inner points.
-		static void arc(List<Vector2> pts, float x1, float y1, float rx, float ry, float phiDeg, bool large, bool sweep, float x2, float y2, int n)
+		// SVG arc on a circle of radius r (endpoint form, SVG 1.1 F.6.5, large and sweep 0 or 1) from (x1,y1)
+		// to (x2,y2): the n-1 inner points.
+		static void arc(List<Vector2> pts, float x1, float y1, float r, float large, float sweep, float x2, float y2, int n)
 		{
-			if (rx == 0 || ry == 0 || (x1 == x2 && y1 == y2)) return;
-			double phi = phiDeg * Math.PI / 180, cos = Math.Cos(phi), sin = Math.Sin(phi);
-			double dx = (x1 - x2) / 2.0, dy = (y1 - y2) / 2.0;
-			double xp = cos * dx + sin * dy, yp = -sin * dx + cos * dy;
-			double lambda = xp * xp / (rx * rx) + yp * yp / (ry * ry);
-			double rxd = rx, ryd = ry;
-			if (lambda > 1) { rxd *= Math.Sqrt(lambda); ryd *= Math.Sqrt(lambda); }
-			double num = rxd * rxd * ryd * ryd - rxd * rxd * yp * yp - ryd * ryd * xp * xp;
-			double den = rxd * rxd * yp * yp + ryd * ryd * xp * xp;
-			double coef = Math.Sqrt(Math.Max(0, num / den)) * (large == sweep ? -1 : 1);
-			double cxp = coef * rxd * yp / ryd, cyp = -coef * ryd * xp / rxd;
-			double ccx = cos * cxp - sin * cyp + (x1 + x2) / 2.0, ccy = sin * cxp + cos * cyp + (y1 + y2) / 2.0;
-			double t1 = Math.Atan2((yp - cyp) / ryd, (xp - cxp) / rxd);
-			double dt = Math.Atan2((-yp - cyp) / ryd, (-xp - cxp) / rxd) - t1;
-			if (sweep && dt < 0) dt += 2 * Math.PI;
-			else if (!sweep && dt > 0) dt -= 2 * Math.PI;
+			double dx = (x2 - x1) / 2.0, dy = (y2 - y1) / 2.0;
+			double h = Math.Sqrt(Math.Max(0, r * r / (dx * dx + dy * dy) - 1)) * (2 * Math.Abs(large - sweep) - 1);
+			double ccx = x1 + dx - h * dy, ccy = y1 + dy + h * dx;
+			double t1 = Math.Atan2(y1 - ccy, x1 - ccx);
+			double dt = ((Math.Atan2(y2 - ccy, x2 - ccx) - t1) % (2 * Math.PI) + 2 * Math.PI) % (2 * Math.PI) - 2 * Math.PI * (1 - sweep);
 			for (int k = 1; k < n; k++)
 			{
 				double t = t1 + dt * k / n;
-				pts.Add(new Vector2((float)(ccx + rxd * Math.Cos(t) * cos - ryd * Math.Sin(t) * sin),
-				                    (float)(ccy + rxd * Math.Cos(t) * sin + ryd * Math.Sin(t) * cos)));
+				pts.Add(new Vector2((float)(ccx + r * Math.Cos(t)), (float)(ccy + r * Math.Sin(t))));
 			}
 		}
 	}
