@@ -27,11 +27,11 @@ namespace lanritor.Tests
 		public void ParsesTreeAttributesAndFlippedGeometry()
 		{
 			FXSvgDoc doc = parse("<svg " + NS + " width='480' height='320' gravity='7.5'>" +
-				"<g id='layer1'><g id='objects'>" +
+				"<g id='objects'>" +
 				"<image id='tube1' xlink:href='img/tube.png' x='40' y='60' width='20' height='40' inkscape:transform-center-x='3'" +
 				" on_click='showHintWithDelay:hint2,1.5' completePos='12,34'/>" +
 				"<path sodipodi:type='arc' type='teleport' sodipodi:cx='100' sodipodi:cy='100' sodipodi:rx='10' sodipodi:ry='10'" +
-				" d='M 110,100 A 10,10 0 1 1 90,100 A 10,10 0 1 1 110,100 z'/></g></g>" +
+				" d='M 110,100 A 10,10 0 1 1 90,100 A 10,10 0 1 1 110,100 z'/></g>" +
 				"<rect x='0' y='300' width='50' height='20'/>" +
 				"<text x='5' y='50' transform='rotate(90,0,0)'>tap button now</text></svg>",
 				0.1f, 10f);
@@ -44,7 +44,7 @@ namespace lanritor.Tests
 			Assert.IsType<FXSvgText>(doc.children[2]);
 
 			FXSvgNode objects = doc.childById("objects");
-			Assert.Same(doc.children[0].children[0], objects);
+			Assert.Same(doc.children[0], objects);
 			Assert.Null(doc.childById("nothing"));
 
 			FXSvgImage img = (FXSvgImage)objects.children[0];

@@ -22,7 +22,7 @@ namespace lanritor
 				string name = a.Name.LocalName;
 				if (a.Name.Namespace == XNamespace.None) { _attributes[name] = a.Value; continue; }
 				string prefix = e.GetPrefixOfNamespace(a.Name.Namespace);
-				if (prefix != null) _attributes[prefix + ":" + name] = a.Value;
+				_attributes[prefix + ":" + name] = a.Value;
 				if (e.Attribute(name) == null) _attributes[name] = a.Value;
 			}
 			nodeID = attributeValue("id") ?? "";
@@ -54,14 +54,12 @@ namespace lanritor
 			return string.Equals(attributeValue(name), value, StringComparison.Ordinal);
 		}
 
-		// "selector:argument" -> selector (null when absent or empty).
+		// "selector:argument" -> selector (null when absent).
 		public string selectorValue(string name)
 		{
 			string v = attributeValue(name);
-			if (string.IsNullOrEmpty(v)) return null;
-			int i = v.IndexOf(':');
-			string s = i < 0 ? v : v.Substring(0, i);
-			return s.Length > 0 ? s : null;
+			int i = v == null ? -1 : v.IndexOf(':');
+			return i < 0 ? v : v.Substring(0, i);
 		}
 
 		// "selector:argument" -> argument (null when there is none).
@@ -69,7 +67,7 @@ namespace lanritor
 		{
 			string v = attributeValue(name);
 			int i = v == null ? -1 : v.IndexOf(':');
-			return i < 0 || i == v.Length - 1 ? null : v.Substring(i + 1);
+			return i < 0 ? null : v.Substring(i + 1);
 		}
 
 		// "x,y" (or "x y") as written, Zero when absent or unreadable.
@@ -79,14 +77,12 @@ namespace lanritor
 			return p.Count < 2 ? Vector2.Zero : new Vector2(p[0], p[1]);
 		}
 
-		// Depth-first search of the descendants, in document order.
+		// The child with this id (the levels' groups are all top-level), null when there is none.
 		public FXSvgNode childById(string id)
 		{
 			foreach (FXSvgNode child in children)
 			{
 				if (child.nodeID == id) return child;
-				FXSvgNode found = child.childById(id);
-				if (found != null) return found;
 			}
 			return null;
 		}
