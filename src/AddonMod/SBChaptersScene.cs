@@ -450,6 +450,9 @@ namespace lanritor
 
                     _applySpeed = true;
                     _goalPos = NewGoalPos(_chaptersLayer.position, DateTime.Now.Ticks);
+                    for (int i = 0; i < _chapterPositions.Length; ++i)
+                        if (Math.Abs(_chapterPositions[i].X - _chapterPositions[0].X + _goalPos.X) < 1)
+                            _currentChapterIndex = i;
                 }
             }
             else

@@ -97,6 +97,11 @@ namespace lanritor.Tests
 			SBShared.IsTrial = true;
 			Progress(_docs, 1, 0, 0);   // no level open at the last exit
 			Assert.Equal(new[] { "menu.svg" }, Loads(Run(_docs, toChapter2)));
+
+			// swiped by touch to chapter 2, then Cross opens chapter 2
+			SBShared.IsTrial = false;
+			string swiped = ToMenu + "press Cross\nwait 5\n" + Drag(400, 170, 300, 170, 200, 170) + "wait 30\npress Cross\nwait 5\npress Cross\nwait 20\n";
+			Assert.Equal("11.svg", Loads(Run(_docs, swiped)).Last());
 		}
 
 		[Fact]
@@ -158,6 +163,15 @@ namespace lanritor.Tests
 			Progress(_docs, 1, 0, 0, "12.svg");
 			Run(_docs, ToLevel + HintButton + HintButton + "wait 7200\n" + HintButton);
 			Assert.Equal(2, Restart(_docs).UserStateBeforeExit.usedHints);
+
+			// level 2 solved with its line where the hints put it, turned 175 degrees (a line looks the same): not an own solution
+			SBUserProgressData data = Progress(_docs, 1, 1, 3, "2.svg");
+			data.UserStateBeforeExit.addElement(new SBSceneObjectState { type = sbSceneObjectType.SB_SCENE_LINE, X = 296, Y = 150, rotation = 155 * (float)Math.PI / 180 });
+			data.Save();
+			Run(_docs, ToLevel + "press Cross\nwait 600\n");
+			data = Restart(_docs);
+			Assert.True(data.CompletedLevel("2.svg"));
+			Assert.Equal(0, data.CompletedLevelsWithNoHintsSolutions);
 		}
 
 		[Fact]
@@ -174,6 +188,15 @@ namespace lanritor.Tests
 			SBSceneObjectState again = Assert.Single(Restart(_docs).UserStateBeforeExit.elements);
 			Assert.Equal((piece.type, piece.X, piece.Y), (again.type, again.X, again.Y));
 			Assert.Equal(300, piece.X, 0);
+
+			// a saved state with one line more than the level's inventory holds: the pieces after it come back too
+			SBUserProgressData data = Progress(_docs, 1, 1, 3, "2.svg");
+			data.UserStateBeforeExit.addElement(piece);
+			data.UserStateBeforeExit.addElement(piece);
+			data.UserStateBeforeExit.addElement(new SBSceneObjectState { type = sbSceneObjectType.SB_SCENE_CROSS, X = 100, Y = 150 });
+			data.Save();
+			Run(_docs, ToLevel);
+			Assert.Equal(2, Restart(_docs).UserStateBeforeExit.elements.Count);
 		}
 
 		[Fact]

@@ -246,7 +246,7 @@ namespace lanritor
                     if (Vector2.Distance(_completePos, object1.pos) < _completeDist) {
                         if (_completeRotation != 0) {
                             var objRot = CCMath.RadiansToDegrees(object1.rotation());
-                            if (Math.Abs ((int)(objRot - _completeRotation)) % 180 < 10) {
+                            if ((Math.Abs ((int)(objRot - _completeRotation)) + 10) % 180 < 20) {
                                 return true;
                             }
                         }

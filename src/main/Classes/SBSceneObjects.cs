@@ -316,6 +316,7 @@ namespace lanritor
                 pos = obj.sprite.position;
             
             obj.addToSceneAt (pos);
+            objectsCount[(int)obj.type]--;
             
             this.objectOnTop (obj, (objects.Count-1));
             
@@ -596,7 +597,7 @@ namespace lanritor
         {
             foreach(SBSceneObject obj in objects)
             {
-                if (obj.onScene) {
+                if (obj.onScene && obj.editable) {
                     obj.removeFromScene();
                     int objCount = (int)(obj.type);
                     objectsCount[objCount]++;
@@ -715,7 +716,8 @@ namespace lanritor
             foreach (SBSceneObjectState el in state.elements)
             {
                 SBSceneObject obj = this.addObjectToScene(el.type, new Vector2(el.X, el.Y));
-                obj.rotate(el.rotation);
+                if (obj != null)
+                    obj.rotate(el.rotation);
             }
         }
         
