@@ -13,6 +13,7 @@ namespace lanritor
 
         public void OnExit() {
             _shader.Dispose();
+            if (_buffer != null) _buffer.Dispose();
             CCTextureCache.Shared.RemoveTextureByName("/Application/res/fire32_2.png");
         }
 	

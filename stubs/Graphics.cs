@@ -72,5 +72,6 @@ namespace Sce.PlayStation.Core.Graphics
 		public void SetVertices(Array vertices) { }
 		public void SetVertices(int stream, Array vertices, int offset, int stride) { }
 		public void SetIndices(ushort[] indices) { }
+		public void Dispose() { }
 	}
 }

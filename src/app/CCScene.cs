@@ -100,7 +100,7 @@ namespace lanritor
 		{
 			CCSprite back = createBackSprite(z);
 			back.scale = SETTINGS.spriteScale;
-			parent.AddChild(back);
+			parent.AddChild(back, (int)z);
 			return back;
 		}
 

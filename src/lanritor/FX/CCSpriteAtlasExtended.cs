@@ -56,6 +56,7 @@ namespace lanritor
 			int vSize=size*4;
 			int iSize=size*6;
 
+			if (_vertexBuffer != null) _vertexBuffer.Dispose();
 			_vertexBuffer = new VertexBuffer(
 		        vSize, 
 				iSize, 
