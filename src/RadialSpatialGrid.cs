@@ -70,7 +70,7 @@ namespace lanritor {
             }
 
             System.Array.Sort(_radialDataIndexes, 0, num);
-            int c = 0x1ff;
+            int c = 0x3ff;
             for (short i=0;i<num;i++) _radialDataIndexes[i] = _radialDataIndexes[i]&c;
 
             for (int i=0;i<RCOUNT-1;i++) _rCount[i+1]+= _rCount[i];

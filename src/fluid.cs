@@ -211,7 +211,7 @@ namespace lanritor {
                 i1 = grid.allPairs.pairs[p].i1;
                 i2 = grid.allPairs.pairs[p].i2;
 
-                if (particles[i1].color != fgColor.FG_NONE && particles[i2].color != fgColor.FG_BLACK) {
+                if (particles[i1].color != fgColor.FG_BLACK && particles[i2].color != fgColor.FG_BLACK) {
                     var c = SBColorHelpers.sbColorBlending(particles[i1].color, particles[i2].color);
                     if (c < fgColor.FG_NONE) {
                         particles[i1].color = particles[i2].color = c;

@@ -34,6 +34,7 @@ namespace lanritor
         public void OnExit()
         {
             _shader.Dispose();
+            _buffer.Dispose();
             CCTextureCache.Shared.RemoveTextureByName("/Application/res/fire32_2.png");
         }
 
@@ -188,6 +189,7 @@ namespace lanritor
 
                     for (int j = 0; j < count; j++)
                     {
+                        if (_particlesSpritesCount == MAX_SPRITES) break;
                         float d = CCMath.frand() * dist;
 
                         Vector2 perp = Vector2.Multiply(CCMath.ccpPerp(normal), width * width_k * CCMath.ccRandomMinus1_1());

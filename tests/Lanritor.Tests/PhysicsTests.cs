@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using Sce.PlayStation.Core;
 using Xunit;
 
@@ -177,6 +178,29 @@ namespace lanritor.Tests
 			Run(30);
 			Assert.Equal(fgColor.FG_RED, _fluid.particles[0].color);
 			Assert.Equal(fgColor.FG_BLACK, _fluid.particles[1].color);
+		}
+
+		[Fact]
+		public void NeighbouringOilBlendsTheSameWhicheverComesFirst()
+		{
+			// black beside red, in both orders, and red beside yellow
+			Drop(100, 50, 1); Drop(104, 50, 1, fgColor.FG_RED);
+			Drop(200, 50, 1, fgColor.FG_RED); Drop(204, 50, 1);
+			Drop(300, 50, 1, fgColor.FG_RED); Drop(304, 50, 1, fgColor.FG_YELLOW);
+			Run(1);
+			Assert.Equal(new[] { fgColor.FG_BLACK, fgColor.FG_RED, fgColor.FG_RED, fgColor.FG_BLACK, fgColor.FG_ORANGE, fgColor.FG_ORANGE },
+				new[] { 0, 1, 2, 3, 4, 5 }.Select(i => _fluid.particles[i].color));
+		}
+
+		[Fact]
+		public void StaticForcePathsOfManyParticlesAreBuilt()
+		{
+			string svg = "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"480\" height=\"320\"><g id=\"forces\">"
+				+ "<path d=\"M 20,20 460,20 460,300\" type=\"wind\" stroke-width=\"40\" density=\"100\"/>"
+				+ "<path d=\"M 20,60 20,300 400,300\" stroke-width=\"40\" density=\"100\"/></g></svg>";
+			FXSvgDoc doc = new FXSvgParser().Parse(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(svg)));
+			SBStaticForces forces = new SBStaticForces(doc, _chipmunk);
+			forces.step(0.034f);
 		}
 
 		class Button : ISBButtonHandler
