@@ -54,6 +54,7 @@ namespace lanritor {
 
         public float tangentVariation;
         public Vector2 movingVelocity;
+        float emitRemainder; // part of a particle left over from the previous steps
 
         public FGFluidEmitter(Vector2 pos, Vector2 velocity) {
             this.pos = pos;
@@ -72,7 +73,8 @@ namespace lanritor {
             pos.X += movingVelocity.X*dt;
             pos.Y += movingVelocity.Y*dt;
 
-            int count = (int)(emitVelocity*dt);
+            int count = (int)(emitVelocity*dt + emitRemainder);
+            emitRemainder += emitVelocity*dt - count;
             if (count > max)
                 count = max;
             int addedCount = 0;

@@ -113,7 +113,7 @@ namespace lanritor
          
                 border_TopOrBottom_3.anchorPoint = new Vector2(0, 0.5f);
                 border_TopOrBottom_3.position = new Vector2(481, 160);
-                border_TopOrBottom_3.scaleY = border_TopOrBottom_1.scaleY * 27;
+                border_TopOrBottom_3.scaleY *= 27;
                 border_TopOrBottom_4.anchorPoint = new Vector2(0, 0.5f);
                 border_TopOrBottom_4.position = new Vector2(481 + border_TopOrBottom_3.width * SETTINGS.spriteScale * (0.5f), 160);
                 border_TopOrBottom_4.scaleY *= 27;
@@ -161,7 +161,7 @@ namespace lanritor
                 
                 border_TopOrBottom_3.anchorPoint = new Vector2(0, 0.5f);
                 border_TopOrBottom_3.position = new Vector2(481, 160);
-                border_TopOrBottom_3.scaleY = border_TopOrBottom_1.scaleY * 27;
+                border_TopOrBottom_3.scaleY *= 27;
                 border_TopOrBottom_4.anchorPoint = new Vector2(0, 0.5f);
                 border_TopOrBottom_4.position = new Vector2(481 + border_TopOrBottom_3.width * SETTINGS.spriteScale * (0.5f), 160);
                 border_TopOrBottom_4.scaleY *= 27;

@@ -19,7 +19,7 @@ namespace lanritor
 			
 			sprite = FXSpriteHelper.spriteFromName(def.spriteName, atlas, SETTINGS.NEXT_CUSTOM_OBJECTS_Z);
 			setPosition(def.position);
-			_dt = CCMath.DegreesToRadians(group.floatAttributeValue("dt", 0));
+			_dt = group.floatAttributeValue("dt", 0);
             _velocity = 0.4f;
 		}
 		

@@ -19,6 +19,7 @@ namespace lanritor
 		private float _minY, _minX, _maxY, _maxX;
 		private float _minA, _maxA;
 		private float _initialAngle;
+		private byte _initialOpacity;
 		private bool _statefull;
 		private float _goalRotationSpeed;
         private float _goalAngle;
@@ -83,7 +84,7 @@ namespace lanritor
 			float w = frame.Width * SETTINGS.spriteScale;
 			float h = frame.Height * SETTINGS.spriteScale;
 			sprite.anchorPoint = new Vector2((w*0.5f + img.rotationOffset.X) / w, (h*0.5f + img.rotationOffset.Y)/ h);
-			sprite.opacity = (byte)(255 * group.floatAttributeValue("opacity_v", 1));
+			sprite.opacity = _initialOpacity = (byte)(255 * group.floatAttributeValue("opacity_v", 1));
 
 			_initialPos = Vector2.Add(def.position, img.rotationOffset);
 			_minY = group.floatAttributeValue("minY", -100);
@@ -165,7 +166,7 @@ namespace lanritor
                 _goalAngle = NIL_GOAL_ANGLE;
 				_rotationSpeed = 0;
 				_movementSpeed = Vector2.Zero;
-				sprite.opacity = 255;
+				sprite.opacity = _initialOpacity;
 				_disapearEffect.active = false;
 				_body.onScene = true;
 				if (_linkMovementToObj != null)

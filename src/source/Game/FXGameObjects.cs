@@ -62,7 +62,7 @@ namespace lanritor
 			
 			for (int i = 0; i < this.pointsCount; ++i) {
 				this.pointSprites [i].pos = Vector2.Add (this.pointSprites [i].pos, dP);
-				this.pointSprites [i].pos = FXGeometry.fxRotatePoint (this.pointSprites [i].pos, this.a, angleDelta);
+				this.pointSprites [i].pos = FXGeometry.fxRotatePoint (this.pointSprites [i].pos, aV, angleDelta);
 			}
 			
 			this.a = aV;
@@ -330,8 +330,8 @@ namespace lanritor
 			} else {
 				if (p.step % 100 > 70 && p.step % 100 < 99) {
 					p.sprite.scale = p.scale + CCMath.ccRandomMinus1_1() * 0.05f;
-				}
-				p.sprite.scale = p.scale + (float)Math.Sin(10.0f * time) * 0.1f;
+				} else
+					p.sprite.scale = p.scale + (float)Math.Sin(10.0f * time) * 0.1f;
 			}
 			
 			var step = Vector2.Add(p.sprite.position, Vector2.Multiply(p.dir, p.velocity * dtV));

@@ -84,7 +84,7 @@ namespace lanritor
 				{
 					if(string.Equals(co.objectID,_linkedObjID))
 						_linkedObj = co;					
-					else if(string.Equals(co.objectID,_linkedObjID2))
+					if(string.Equals(co.objectID,_linkedObjID2))
 						_linkedObj2 = co;
 					
 				}
