@@ -7,11 +7,16 @@ namespace lanritor
 	{
 		Vector2[] verts;
 		Vector2[] tVerts;
+		bool clockwise;
 
 		public CPPolyShape(CPBody body, Vector2[] verts) : base(body)
 		{
 			this.verts = verts;
 			tVerts = new Vector2[verts.Length];
+			float area = 0f;
+			for (int k = 0, j = verts.Length - 1; k < verts.Length; j = k++)
+				area += verts[j].X * verts[k].Y - verts[k].X * verts[j].Y;
+			clockwise = area < 0f;
 		}
 
 		public override CPShape Copy(CPBody body)
@@ -35,13 +40,12 @@ namespace lanritor
 		public override float nearest(Vector2 q, out Vector2 c, out Vector2 n)
 		{
 			bool inside = false;
-			float best = float.MaxValue, area = 0f;
+			float best = float.MaxValue;
 			c = q;
 			Vector2 edgeN = new Vector2(0f, 1f);
 			for (int k = 0, j = tVerts.Length - 1; k < tVerts.Length; j = k++)
 			{
 				Vector2 a = tVerts[j], b = tVerts[k];
-				area += a.X * b.Y - b.X * a.Y;
 				if ((a.Y > q.Y) != (b.Y > q.Y) && q.X < a.X + (q.Y - a.Y) * (b.X - a.X) / (b.Y - a.Y))
 					inside = !inside;
 				Vector2 s = closestOnSegment(q, a, b);
@@ -57,7 +61,7 @@ namespace lanritor
 			if (dist > 0.0001f)
 				n = (inside ? c - q : q - c) * (1f / dist);
 			else
-				n = edgeN.LengthSquared() > 0f ? Vector2.Normalize(area < 0f ? -edgeN : edgeN) : new Vector2(0f, 1f);
+				n = edgeN.LengthSquared() > 0f ? Vector2.Normalize(clockwise ? -edgeN : edgeN) : new Vector2(0f, 1f);
 			return inside ? -dist : dist;
 		}
 	}
