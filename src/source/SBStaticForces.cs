@@ -186,10 +186,10 @@ namespace lanritor
                     int count = (int)(dist * width * density);
                     count = count < MIN_DENSITY ? MIN_DENSITY : count;
                     count = count > MAX_DENSITY ? MAX_DENSITY : count;
+                    count = count > MAX_SPRITES - _particlesSpritesCount ? MAX_SPRITES - _particlesSpritesCount : count;
 
                     for (int j = 0; j < count; j++)
                     {
-                        if (_particlesSpritesCount == MAX_SPRITES) break;
                         float d = CCMath.frand() * dist;
 
                         Vector2 perp = Vector2.Multiply(CCMath.ccpPerp(normal), width * width_k * CCMath.ccRandomMinus1_1());
