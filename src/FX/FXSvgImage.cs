@@ -12,7 +12,7 @@ namespace lanritor
 		public CGRect rect;
 		public Vector2 pos;
 		public float rotation;
-		public FXSvgColor color;       // SBTube and FXObjectDefinition copy these; no level gives a fill or
+		public FXSvgColor color;       // SBTube and SBObjectDefinition copy these; no level gives a fill or
 		public FXSvgColor strokeColor; // a stroke, and nothing draws with them, so they stay unset
 
 		internal override void load(XElement e, float[] m, FXSvgParser parser)
