@@ -1,5 +1,6 @@
-// Stand-in for the PSM SDK (Sce.PlayStation.HighLevel.GameEngine2D): a node tree that keeps its state and a Director
-// that runs scenes (ReplaceScene applied at the next Update; fixed 1/60 s clock); drawing does nothing. Not Sony's code.
+// Stand-in for the PSM SDK (Sce.PlayStation.HighLevel.GameEngine2D): a node tree that keeps its state, the Scheduler and
+// a Director that runs scenes (ReplaceScene applied at the next Update; fixed 1/60 s clock); drawing does nothing.
+// Not Sony's code.
 using System;
 using System.Collections.Generic;
 using Sce.PlayStation.Core;
@@ -70,7 +71,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		// Removes the node's (and its children's) scheduled updates.
 		public virtual void Cleanup()
 		{
-			Base.Scheduler.Instance.Unschedule(this);
+			Scheduler.Instance.Unschedule(this);
 			foreach (Node child in Children.ToArray())
 				child.Cleanup();
 		}
@@ -164,7 +165,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		public static void Initialize(uint sprites_capacity, uint draw_helpers_capacity, GraphicsContext context)
 		{
 			Instance = new Director(context);
-			Base.Scheduler.Instance = new Base.Scheduler();
+			Scheduler.Instance = new Scheduler();
 		}
 
 		public void RunWithScene(Scene scene, bool manual_loop)
@@ -190,7 +191,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 				RunWithScene(next, true);
 			}
 			Clock += 1.0 / 60;
-			Base.Scheduler.Instance.Update(1f / 60f);
+			Scheduler.Instance.Update(1f / 60f);
 		}
 
 		public void Render()
@@ -202,6 +203,38 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		public static void Terminate()
 		{
 			Instance.CurrentScene?.OnExit();
+		}
+	}
+
+	// Calls each scheduled node's Update(dt) every frame until the node is cleaned up.
+	public class Scheduler
+	{
+		public static Scheduler Instance { get; internal set; }
+
+		private class Entry { public Node Target; public int Priority; }
+		private readonly List<Entry> _entries = new List<Entry>();
+
+		public void ScheduleUpdateForTarget(Node target, int priority, bool paused)
+		{
+			Unschedule(target);
+			if (paused)
+				return;  // nothing resumes a paused target
+			int i = _entries.Count;
+			while (i > 0 && _entries[i - 1].Priority > priority)
+				i--;
+			_entries.Insert(i, new Entry { Target = target, Priority = priority });
+		}
+
+		internal void Unschedule(Node target)
+		{
+			_entries.RemoveAll(e => e.Target == target);
+		}
+
+		internal void Update(float dt)
+		{
+			foreach (Entry e in _entries.ToArray())
+				if (_entries.Contains(e))
+					e.Target.Update(dt);
 		}
 	}
 }

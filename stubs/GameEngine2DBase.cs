@@ -1,5 +1,5 @@
-// Stand-in for the PSM SDK (Sce.PlayStation.HighLevel.GameEngine2D.Base): textures, sprite geometry, the Scheduler
-// (here, as GameEngine2D.Scheduler must stay a namespace for the game's using lines); drawing does nothing. Not Sony's code.
+// Stand-in for the PSM SDK (Sce.PlayStation.HighLevel.GameEngine2D.Base): textures, sprite geometry; drawing does
+// nothing. Not Sony's code.
 using System;
 using System.Collections.Generic;
 using Sce.PlayStation.Core;
@@ -99,37 +99,5 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D.Base
 
 		public Matrix4 GetMVP() { return new Matrix4(); }
 		public void SetBlendMode(BlendMode mode) { }
-	}
-
-	// Calls each scheduled node's Update(dt) every frame until the node is cleaned up.
-	public class Scheduler
-	{
-		public static Scheduler Instance { get; internal set; }
-
-		private class Entry { public Node Target; public int Priority; }
-		private readonly List<Entry> _entries = new List<Entry>();
-
-		public void ScheduleUpdateForTarget(Node target, int priority, bool paused)
-		{
-			Unschedule(target);
-			if (paused)
-				return;  // nothing resumes a paused target
-			int i = _entries.Count;
-			while (i > 0 && _entries[i - 1].Priority > priority)
-				i--;
-			_entries.Insert(i, new Entry { Target = target, Priority = priority });
-		}
-
-		internal void Unschedule(Node target)
-		{
-			_entries.RemoveAll(e => e.Target == target);
-		}
-
-		internal void Update(float dt)
-		{
-			foreach (Entry e in _entries.ToArray())
-				if (_entries.Contains(e))
-					e.Target.Update(dt);
-		}
 	}
 }

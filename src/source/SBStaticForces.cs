@@ -5,7 +5,6 @@ using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 using System;
 using System.Collections.Generic;
 
-using Polenter.SharpSerializer;
 
 namespace lanritor
 {

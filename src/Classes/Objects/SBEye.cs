@@ -4,8 +4,6 @@ using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Imaging;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
-using Sce.PlayStation.HighLevel.GameEngine2D.Commands;
-using Sce.PlayStation.HighLevel.GameEngine2D.Scheduler;
 
 namespace lanritor
 {

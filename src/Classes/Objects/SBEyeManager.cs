@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
-using Sce.PlayStation.HighLevel.GameEngine2D.Commands;
-using Sce.PlayStation.HighLevel.GameEngine2D.Scheduler;
 
 namespace lanritor
 {

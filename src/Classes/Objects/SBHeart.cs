@@ -1,8 +1,6 @@
 using Sce.PlayStation.Core;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
-using Sce.PlayStation.HighLevel.GameEngine2D.Commands;
-using Sce.PlayStation.HighLevel.GameEngine2D.Scheduler;
 
 namespace lanritor
 {

@@ -3,7 +3,6 @@ using Sce.PlayStation.Core.Environment;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Polenter.Serialization;
-using Polenter.Serialization.Xml;
 using Sce.PlayStation.Core.Imaging;
 using Sce.PlayStation.Core.Input;
  
