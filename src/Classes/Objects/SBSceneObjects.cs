@@ -52,8 +52,8 @@ namespace lanritor
             this.objects = new List<SBSceneObject>();
             this.volumes = new List<SBSceneObject>();
             _editor = new SBSceneObjectEditor();
-            this.objectsCount = new int[8];
-            this.objectsIcons = new string[8];
+            this.objectsCount = new int[(int)sbSceneObjectType.SB_SCENE_OBJECTS_NUM];
+            this.objectsIcons = new string[(int)sbSceneObjectType.SB_SCENE_OBJECTS_NUM];
             this.coloredOil = false;
             this.multipleOilColors = false;
             selectedObject = null;

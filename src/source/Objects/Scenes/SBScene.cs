@@ -62,8 +62,8 @@ namespace lanritor
         
         private int _scoreLabelsCount = 0;
         private int _displayedVolume = 0;
-        private CCBMFontLabel[] _labels = new CCBMFontLabel[8];
-        private CCSprite[] _sprites = new CCSprite[8];
+        private CCBMFontLabel[] _labels = new CCBMFontLabel[(int)sbSceneObjectType.SB_SCENE_OBJECTS_NUM];
+        private CCSprite[] _sprites = new CCSprite[(int)sbSceneObjectType.SB_SCENE_OBJECTS_NUM];
         private CCSprite[] _stars = new CCSprite[MAX_STARS_COUNT];
         private CCBMFontLabel[] _scoreLabels = new CCBMFontLabel[3];
         
@@ -90,8 +90,8 @@ namespace lanritor
         private FXInfinityFlickerEffect _flickerEffect = new FXInfinityFlickerEffect();
         protected FXLinearMoveEffect _blackLineMovement = new FXLinearMoveEffect();
         
-        private float PrevAnalogRightA = 0.0f;
-        private float PrevAnalogLeftA = 0.0f;
+        private float _prevAnalogRightAngle = 0.0f;
+        private float _prevAnalogLeftAngle = 0.0f;
         
         private float _minTime = 0.0f;
         private int _maxScore = 0;
@@ -123,8 +123,8 @@ namespace lanritor
         private CCBMFontLabel _unusedElementsVal = null;
         private CCBMFontLabel _scoreVal = null;
         
-        private CCSprite[] _menuSprites = new CCSprite[5];
-        private CCBMFontLabel[] _menuLabels = new CCBMFontLabel[5]; 
+        private CCSprite[] _menuSprites = new CCSprite[(int)sbSceneMainMenuItem.SB_SCENE_MAIN_MENU_NUM];
+        private CCBMFontLabel[] _menuLabels = new CCBMFontLabel[(int)sbSceneMainMenuItem.SB_SCENE_MAIN_MENU_NUM]; 
         
         private OnExitHandler _onExitSelector = null;
         
@@ -202,8 +202,7 @@ namespace lanritor
             _stat.levelName = _levelName;
             _onExitSelector = null;
             
-            int hintsCount = 0;
-            _hints.OnLevelLoaded(hintsCount);
+            _hints.OnLevelLoaded(0);
             updateHintsButton(false);
              _startThinkingTime = DateTime.Now;
              
@@ -318,7 +317,7 @@ namespace lanritor
             
             int itemsOnInventoryMenu = 0;            
             int borderSize = 5;
-            for (int i=0; i<8; i++)
+            for (int i=0; i<(int)sbSceneObjectType.SB_SCENE_OBJECTS_NUM; i++)
             {
                 _labels[i] = null;
                 _sprites[i] = null;
@@ -530,7 +529,7 @@ namespace lanritor
 
         private void setInventoryItemsOpacity(byte opacityValue)
         {
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < (int)sbSceneObjectType.SB_SCENE_OBJECTS_NUM; i++)
             {
                 CCSprite sprite = _sprites[i];
                 if (sprite != null && sprite.opacity > 30.0f)
@@ -657,7 +656,7 @@ namespace lanritor
             _stat.score = 0;
             _stat.stars = 0;
 
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < (int)sbSceneObjectType.SB_SCENE_OBJECTS_NUM; i++)
             {
                 int count = _objects.objectsCount[i];
                 if ( count > 0 )
@@ -682,8 +681,8 @@ namespace lanritor
                 _stat.score += remainingTime;
             }
 
-            if (_stat.stars > 3)
-                _stat.stars = 3;
+            if (_stat.stars > MAX_STARS_COUNT)
+                _stat.stars = MAX_STARS_COUNT;
         }
         
         public void levelComplete()
@@ -844,15 +843,15 @@ namespace lanritor
                 
                 if (_dt < 5.0f)
                 {
-                    float tbz = 5.0f - _dt;
-                    if (tbz < 0.1) tbz = 0.0f;
+                    float timeLeft = 5.0f - _dt;
+                    if (timeLeft < 0.1) timeLeft = 0.0f;
                     for (int i = 0; i < _scoreLabelsCount; i++)
                     {
                         SBVolume volume = (SBVolume)_objects.volumes[i];
                         CCBMFontLabel label = _scoreLabels[i];
-                        label.position = Vector2.Add(volume.labelCenter, new Vector2(0.0f, (float)Math.Sin(10.0 * _dt) * 1.25f * tbz));
-                        label.rotation = (float)Math.Sin(5.0 * _dt) * 2.5f * tbz;
-                        label.ScaleXY = (float)(1.0 + Math.Sin(10.0 * _dt) * 0.05f * tbz) * SETTINGS.spriteScale;
+                        label.position = Vector2.Add(volume.labelCenter, new Vector2(0.0f, (float)Math.Sin(10.0 * _dt) * 1.25f * timeLeft));
+                        label.rotation = (float)Math.Sin(5.0 * _dt) * 2.5f * timeLeft;
+                        label.ScaleXY = (float)(1.0 + Math.Sin(10.0 * _dt) * 0.05f * timeLeft) * SETTINGS.spriteScale;
                     }
                 }
                 
@@ -900,7 +899,7 @@ namespace lanritor
             
             if (_hints.totalAvailable() > 0 && _nextHintTime > 0.0f)
             {
-                _nextHintTime -= (float)dt;
+                _nextHintTime -= dt;
                 int sec = (int)_nextHintTime;
                 int min = sec/60;
                 int rel_sec = sec%60;
@@ -1084,27 +1083,27 @@ namespace lanritor
                     
                     if (data.AnalogLeftY != 0.0f || data.AnalogLeftX != 0.0f)
                     {
-                        float angleBetweenPrevAndCurrentSample = (float)Math.Atan2(data.AnalogLeftY, data.AnalogLeftX);
-                        if (angleBetweenPrevAndCurrentSample != 0.0f && PrevAnalogLeftA != 0.0f)
+                        float analogAngle = (float)Math.Atan2(data.AnalogLeftY, data.AnalogLeftX);
+                        if (analogAngle != 0.0f && _prevAnalogLeftAngle != 0.0f)
                         {
-                            newRotationSpeed = PrevAnalogLeftA - angleBetweenPrevAndCurrentSample;
+                            newRotationSpeed = _prevAnalogLeftAngle - analogAngle;
                         }
-                        PrevAnalogLeftA = angleBetweenPrevAndCurrentSample;
+                        _prevAnalogLeftAngle = analogAngle;
                     }
                     else
-                        PrevAnalogLeftA = 0.0f;
+                        _prevAnalogLeftAngle = 0.0f;
                     
                     if (data.AnalogRightY != 0.0f || data.AnalogRightX != 0.0f)
                     {
-                        float angleBetweenPrevAndCurrentSample = (float)Math.Atan2(data.AnalogRightY, data.AnalogRightX);
-                        if (angleBetweenPrevAndCurrentSample != 0.0f && PrevAnalogRightA != 0.0f)
+                        float analogAngle = (float)Math.Atan2(data.AnalogRightY, data.AnalogRightX);
+                        if (analogAngle != 0.0f && _prevAnalogRightAngle != 0.0f)
                         {
-                            newRotationSpeed = PrevAnalogRightA - angleBetweenPrevAndCurrentSample;
+                            newRotationSpeed = _prevAnalogRightAngle - analogAngle;
                         }
-                        PrevAnalogRightA = angleBetweenPrevAndCurrentSample;
+                        _prevAnalogRightAngle = analogAngle;
                     }
                     else
-                        PrevAnalogRightA = 0.0f;
+                        _prevAnalogRightAngle = 0.0f;
                     
                     if (Math.Abs(newRotationSpeed) > 0.001f)
                     {
@@ -1177,7 +1176,7 @@ namespace lanritor
                 else if (_mode == sbSceneMode.SB_SCENE_MENU_MODE)
                 {
                     SBSounds.play(sbSoundTypes.SOUND_TAP);
-                    if (_currentSelectedMenuItem >= 0 && _currentSelectedMenuItem < 5)
+                    if (_currentSelectedMenuItem >= 0 && _currentSelectedMenuItem < (int)sbSceneMainMenuItem.SB_SCENE_MAIN_MENU_NUM)
                     {
                         unselectCurrentMainMenuItem();
                         onMainMenuItemClicked((sbSceneMainMenuItem)_currentSelectedMenuItem);
@@ -1192,7 +1191,7 @@ namespace lanritor
                 }
             }
             
-            if (unselectInventoryItemRequired && data.ButtonsDown != (GamePadButtons)0)
+            if (unselectInventoryItemRequired && data.ButtonsDown != 0)
             {
                 unselectCurrentInventoryIcon();
             }
@@ -1547,11 +1546,11 @@ namespace lanritor
             _menuSprites[0] = createMainMenuItem(_mainMenu, sbSceneMainMenuItem.SB_SCENE_MAIN_MENU_RESUME, null, AppResources.RES.Menu_Resume, new Vector2(240.0f, 205.0f), "res/fonts/earth_white_35.fnt");
             _menuSprites[1] = createMainMenuItem(_mainMenu, sbSceneMainMenuItem.SB_SCENE_MAIN_MENU_RESTART, null, AppResources.RES.Menu_Restart, new Vector2(240.0f, 158.0f), "res/fonts/earth_white_35.fnt");
             _menuSprites[2] = createMainMenuItem(_mainMenu, sbSceneMainMenuItem.SB_SCENE_MAIN_MENU_EXIT, null, AppResources.RES.Menu_Menu, new Vector2(240.0f, 111.0f), "res/fonts/earth_white_35.fnt");
-            bool soundOn = userProgress.SoundOff;
-            bool musicOn = userProgress.MusicOff;
-            _menuSprites[4] = createMainMenuItem(_mainMenu, sbSceneMainMenuItem.SB_SCENE_MAIN_MENU_SOUND_ON_OFF, null, soundOn ? AppResources.RES.Menu_SoundOn : AppResources.RES.Menu_SoundOff, new Vector2(185.0f, 30.0f), "res/fonts/earth_white_35.fnt", 0.8f, -5, 10);
+            bool soundOff = userProgress.SoundOff;
+            bool musicOff = userProgress.MusicOff;
+            _menuSprites[4] = createMainMenuItem(_mainMenu, sbSceneMainMenuItem.SB_SCENE_MAIN_MENU_SOUND_ON_OFF, null, soundOff ? AppResources.RES.Menu_SoundOn : AppResources.RES.Menu_SoundOff, new Vector2(185.0f, 30.0f), "res/fonts/earth_white_35.fnt", 0.8f, -5, 10);
             _mainMenu.GetItem(4).tapSound = false;
-            _menuSprites[3] = createMainMenuItem(_mainMenu, sbSceneMainMenuItem.SB_SCENE_MAIN_MENU_MUSIC_ON_OFF, null, musicOn ? AppResources.RES.Menu_MusicOn : AppResources.RES.Menu_MusicOff, new Vector2(70.0f, 30.0f), "res/fonts/earth_white_35.fnt", 0.8f, -5, 10);
+            _menuSprites[3] = createMainMenuItem(_mainMenu, sbSceneMainMenuItem.SB_SCENE_MAIN_MENU_MUSIC_ON_OFF, null, musicOff ? AppResources.RES.Menu_MusicOn : AppResources.RES.Menu_MusicOff, new Vector2(70.0f, 30.0f), "res/fonts/earth_white_35.fnt", 0.8f, -5, 10);
             _menuSprites[3].Color = Colors.Grey20;
             _menuSprites[4].Color = Colors.Grey20;
             
@@ -1613,7 +1612,7 @@ namespace lanritor
             _levelNameLabel.visible = true;
             showBlackLines();
             
-            for (int i = 0; i < 5; ++i)
+            for (int i = 0; i < (int)sbSceneMainMenuItem.SB_SCENE_MAIN_MENU_NUM; ++i)
             {
                 _menuSprites[i].visible = true;
                 _menuLabels[i].visible = true;
@@ -1639,7 +1638,7 @@ namespace lanritor
             _levelNameLabel.visible = false;
             _mode = _lastMode;
             
-            for (int i = 0; i < 5; ++i)
+            for (int i = 0; i < (int)sbSceneMainMenuItem.SB_SCENE_MAIN_MENU_NUM; ++i)
             {
                 _menuSprites[i].visible = false;
                 _menuLabels[i].visible = false;
@@ -1815,7 +1814,7 @@ namespace lanritor
         
         private void updateElementsMenuItems()
         {
-            for (int i=0; i < 8; ++i)
+            for (int i=0; i < (int)sbSceneObjectType.SB_SCENE_OBJECTS_NUM; ++i)
             {
                 FXMenuItem item = _menu.GetItem(i);
                 if (item == null)
@@ -1908,7 +1907,7 @@ namespace lanritor
         private void selectNextMainMenuItem(int di)
         {
             int ni = _currentSelectedMenuItem + di;
-            if (ni >= 5)
+            if (ni >= (int)sbSceneMainMenuItem.SB_SCENE_MAIN_MENU_NUM)
                 ni = 0;
             if (ni < 0)
                 ni = 4;
@@ -1926,7 +1925,7 @@ namespace lanritor
         
         private void unselectCurrentMainMenuItem()
         {
-            if (_currentSelectedMenuItem > -1 && _currentSelectedMenuItem < 5)
+            if (_currentSelectedMenuItem > -1 && _currentSelectedMenuItem < (int)sbSceneMainMenuItem.SB_SCENE_MAIN_MENU_NUM)
             {
                 if (_currentSelectedMenuItemInitialScale == 0.0f)
                     _currentSelectedMenuItemInitialScale = SETTINGS.spriteScale;
