@@ -54,19 +54,19 @@ namespace lanritor
 		{
 			type = sbSceneObjectType.SB_SCENE_CUSTOM;
 			objectID = string.Copy(group.nodeID);
-			SBObjectDefinition img = null;
+			SBObjectDefinition imageDef = null;
 			foreach (FXSvgNode node in group.children)
 			{
-				FXSvgImage i = node as FXSvgImage;
-				if (i != null)
-					img = SBShared.Shared().definitions.forName(i.path);
+				FXSvgImage image = node as FXSvgImage;
+				if (image != null)
+					imageDef = SBShared.Shared().definitions.forName(image.path);
 			}
 			
 			SBObjectDefinition def = new SBObjectDefinition(group);
-			if (img == null)
-				img = def;
+			if (imageDef == null)
+				imageDef = def;
 			
-			createBodyAndShapes(img, chipmunk);
+			createBodyAndShapes(imageDef, chipmunk);
 			
 			CGRect act = def.activeShapeRect;
 			
@@ -83,16 +83,16 @@ namespace lanritor
 			sprite = FXSpriteHelper.spriteFromName(def.spriteName, atlas, SETTINGS.NEXT_CUSTOM_OBJECTS_Z);
 			float w = frame.Width * SETTINGS.spriteScale;
 			float h = frame.Height * SETTINGS.spriteScale;
-			sprite.anchorPoint = new Vector2((w*0.5f + img.rotationOffset.X) / w, (h*0.5f + img.rotationOffset.Y)/ h);
+			sprite.anchorPoint = new Vector2((w*0.5f + imageDef.rotationOffset.X) / w, (h*0.5f + imageDef.rotationOffset.Y)/ h);
 			sprite.opacity = _initialOpacity = (byte)(255 * group.floatAttributeValue("opacity_v", 1));
 
-			_initialPos = Vector2.Add(def.position, img.rotationOffset);
+			_initialPos = Vector2.Add(def.position, imageDef.rotationOffset);
 			_minY = group.floatAttributeValue("minY", -100);
 			_minX = group.floatAttributeValue("minX", -100);
 			_maxY = group.floatAttributeValue("maxY", 1000);
 			_maxX = group.floatAttributeValue("maxX", 1000);
-			_minA = CCMath.DegreesToRadians(group.floatAttributeValue("minA", -2.1474836e+09f));
-			_maxA = CCMath.DegreesToRadians(group.floatAttributeValue("maxA", 2.1474836e+09f));
+			_minA = CCMath.DegreesToRadians(group.floatAttributeValue("minA", int.MinValue));
+			_maxA = CCMath.DegreesToRadians(group.floatAttributeValue("maxA", int.MaxValue));
 			_delay = group.floatAttributeValue("delay", 0);
 
 			setPosition(_initialPos);
@@ -101,7 +101,7 @@ namespace lanritor
 			setAngle(_initialAngle);
 			_goalAngle = NIL_GOAL_ANGLE;
 			_goalRotationSpeed = Math.Abs(CCMath.DegreesToRadians(group.floatAttributeValue("goalRotationSpeed", 30)));
-			_statefull = group.floatAttributeValue("statefull", 0) > 0 ? true : false;
+			_statefull = group.floatAttributeValue("statefull", 0) > 0;
 			
 			if (def.movement != null)
 			{

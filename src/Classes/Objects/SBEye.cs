@@ -57,7 +57,7 @@ namespace lanritor
 				ImageRect frame = SBShared.Map.rectForNamedSprite(_eyeSpriteName);
 				
 				_eyeSprite = FXSpriteHelper.spriteFromName(_eyeSpriteName, atlas, SETTINGS.NEXT_CUSTOM_OBJECTS_Z);
-				_eyeSprite.anchorPoint = Vector2.Add(new Vector2(0.5f, 0.5f), new Vector2(def.rotationOffset.X / ((float)frame.Width * SETTINGS.spriteScale), def.rotationOffset.Y / (frame.Height * SETTINGS.spriteScale)));
+				_eyeSprite.anchorPoint = Vector2.Add(new Vector2(0.5f, 0.5f), new Vector2(def.rotationOffset.X / (frame.Width * SETTINGS.spriteScale), def.rotationOffset.Y / (frame.Height * SETTINGS.spriteScale)));
 				_eyeSprite.position = Vector2.Add(def.position, def.rotationOffset);
 				if (group.floatAttributeValue("flipX", 0) > 0)
 					_eyeSprite.FlipU = true;

@@ -66,15 +66,15 @@ namespace lanritor
 					{
 						if (findNew)
 						{
-							int pid = 0;
-							int r = 0;
+							int tries = 0;
+							int index = 0;
 							do
 							{
-								pid++;
-								r = CCMath.rand() % pcount;
+								tries++;
+								index = CCMath.rand() % pcount;
 							}
-							while (pid < 5 && particles[r].velocity.Length() < 5);
-							_currentParticlesIndexes[q] = r;
+							while (tries < 5 && particles[index].velocity.Length() < 5);
+							_currentParticlesIndexes[q] = index;
 						}
 						
 						_currentViewPoints[q] = particles[_currentParticlesIndexes[q]].pos;

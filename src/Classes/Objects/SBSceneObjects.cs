@@ -79,7 +79,7 @@ namespace lanritor
                     if (img != null)
                     {
                         obj = this.objectFromImage(img, chipmunk);
-                        positionOnScene = Vector2.Add(img.rect.origin, new Vector2((float)img.rect.width*0.5f, (float)img.rect.height*0.5f));
+                        positionOnScene = Vector2.Add(img.rect.origin, new Vector2(img.rect.width*0.5f, img.rect.height*0.5f));
                     }
                     
                     FXSvgGroup group = node as FXSvgGroup;
@@ -244,13 +244,13 @@ namespace lanritor
             Type TypeObj = typeFromString(type);
             
             if (type.StartsWith("volume") || type.EndsWith("volume")) {
-                SBVolume dozer = (SBVolume)Activator.CreateInstance( TypeObj );
-                dozer.initWithPath(path, chipmunk);
+                SBVolume vol = (SBVolume)Activator.CreateInstance( TypeObj );
+                vol.initWithPath(path, chipmunk);
                 
-                this.volumes.Add (dozer);
-                totalGoalCount += dozer.goalCount;
+                this.volumes.Add (vol);
+                totalGoalCount += vol.goalCount;
                 
-                objToReturn = dozer;
+                objToReturn = vol;
             } else {
                 objToReturn = (SBSceneObject)Activator.CreateInstance( TypeObj );
                 objToReturn.initWithPath(path, chipmunk);
@@ -584,10 +584,10 @@ namespace lanritor
             if (this.enableEmitterAndObjectsRemoving)
             {
                 selectedObject.removeFromScene();
-                int objCount = (int)(selectedObject.type);
+                int typeIndex = (int)(selectedObject.type);
                 
-                objectsCount[objCount]++;
-                observer.objectCountOnSceneChanged(selectedObject, objectsCount[objCount], false);
+                objectsCount[typeIndex]++;
+                observer.objectCountOnSceneChanged(selectedObject, objectsCount[typeIndex], false);
                 
                 unselectAll();
             }
@@ -599,9 +599,9 @@ namespace lanritor
             {
                 if (obj.onScene && obj.editable) {
                     obj.removeFromScene();
-                    int objCount = (int)(obj.type);
-                    objectsCount[objCount]++;
-                    observer.objectCountOnSceneChanged(obj, objectsCount[objCount], false);
+                    int typeIndex = (int)(obj.type);
+                    objectsCount[typeIndex]++;
+                    observer.objectCountOnSceneChanged(obj, objectsCount[typeIndex], false);
                 }
             }
             

@@ -19,8 +19,8 @@ namespace lanritor
 			_tabsMenu = new FXMenu();
 
 			CCSprite tab = FXSpriteHelper.spriteFromName(string.Format("credits_tab{0}",AppResources.RES.languageSufix), SBShared.Shared().atlas, SETTINGS.NEXT_CUSTOM_OBJECTS_Z);
-			tab.anchorPoint = new Sce.PlayStation.Core.Vector2(0f, 1f);
-			tab.position = new Sce.PlayStation.Core.Vector2(-1f, 315f);
+			tab.anchorPoint = new Vector2(0f, 1f);
+			tab.position = new Vector2(-1f, 315f);
 			tab.rotation = -5f;
 			tab.scale *= 0.9f;
 			_tabsMenu.AddItemWithSprite(CREDITS_TAB, tab, 10);
@@ -69,9 +69,9 @@ namespace lanritor
         {
 			SBUserProgressData ud = SBUserProgressData.instance();
 			string level = SBChapter.chapterByIndex(0).levels[0];
-			bool chapter_completed = ud.CompletedLevel(level);
-			if(SETTINGS.SKIP_START_CUTSCENE) chapter_completed = true;
-			if(!chapter_completed)
+			bool firstLevelCompleted = ud.CompletedLevel(level);
+			if(SETTINGS.SKIP_START_CUTSCENE) firstLevelCompleted = true;
+			if(!firstLevelCompleted)
 			{
 				SBSounds.stopMusic();
 				Director.Instance.ReplaceScene(SBLoadingCutScene.loadStartGameScene(false));
@@ -84,8 +84,7 @@ namespace lanritor
 		{
 			_touches.startTouchPos = p;
 			_touches.startTouch = sbTouchType.SB_SCENE_TOUCH;
-			bool b = _tabsMenu.TouchesBegan(p);
-			if(b) _touches.startTouch = sbTouchType.SB_MENU_ITEM_TOUCH;
+			if(_tabsMenu.TouchesBegan(p)) _touches.startTouch = sbTouchType.SB_MENU_ITEM_TOUCH;
 			else if(_objects.touchesBegan(p)) _touches.startTouch = sbTouchType.SB_SCENE_OBJECT_TOUCH;
 		}
 		

@@ -9,41 +9,41 @@ namespace lanritor
 
         public static sbAchievementsData AchievementsData;
 
-        public static void loadAchievementsData(SBUserProgressData _userProgress)
+        public static void loadAchievementsData(SBUserProgressData userProgress)
         {
-            AchievementsData.usedGraviyButtons = _userProgress.UsedGravityButtons;
-            AchievementsData.usedFans = _userProgress.UsedFans;
-            AchievementsData.usedMagnets = _userProgress.UsedMagnets;
-            AchievementsData.oilSpilled = _userProgress.OilSpilled;
-            AchievementsData.oilColored = _userProgress.OilColored;
-            AchievementsData.oilFeeded = _userProgress.OilFeeded;
-            AchievementsData.completedLevelsWithoutHints = _userProgress.CompletedLevelsWithoutHints;
-            AchievementsData.ownFlowsFound = _userProgress.CompletedLevelsWithNoHintsSolutions;
+            AchievementsData.usedGravityButtons = userProgress.UsedGravityButtons;
+            AchievementsData.usedFans = userProgress.UsedFans;
+            AchievementsData.usedMagnets = userProgress.UsedMagnets;
+            AchievementsData.oilSpilled = userProgress.OilSpilled;
+            AchievementsData.oilColored = userProgress.OilColored;
+            AchievementsData.oilFeeded = userProgress.OilFeeded;
+            AchievementsData.completedLevelsWithoutHints = userProgress.CompletedLevelsWithoutHints;
+            AchievementsData.ownFlowsFound = userProgress.CompletedLevelsWithNoHintsSolutions;
         }
 
         public static void saveAchievementsData()
         {
-            SBUserProgressData _userProgress = SBUserProgressData.instance();
-            _userProgress.UsedGravityButtons = AchievementsData.usedGraviyButtons;
-            _userProgress.UsedFans = AchievementsData.usedFans;
-            _userProgress.UsedMagnets = AchievementsData.usedMagnets;
-            _userProgress.OilSpilled = AchievementsData.oilSpilled;
-            _userProgress.OilColored = AchievementsData.oilColored;
-            _userProgress.OilFeeded = AchievementsData.oilFeeded;
-            _userProgress.CompletedLevelsWithoutHints = AchievementsData.completedLevelsWithoutHints;
-            _userProgress.CompletedLevelsWithNoHintsSolutions = AchievementsData.ownFlowsFound;
-            _userProgress.Save();
+            SBUserProgressData userProgress = SBUserProgressData.instance();
+            userProgress.UsedGravityButtons = AchievementsData.usedGravityButtons;
+            userProgress.UsedFans = AchievementsData.usedFans;
+            userProgress.UsedMagnets = AchievementsData.usedMagnets;
+            userProgress.OilSpilled = AchievementsData.oilSpilled;
+            userProgress.OilColored = AchievementsData.oilColored;
+            userProgress.OilFeeded = AchievementsData.oilFeeded;
+            userProgress.CompletedLevelsWithoutHints = AchievementsData.completedLevelsWithoutHints;
+            userProgress.CompletedLevelsWithNoHintsSolutions = AchievementsData.ownFlowsFound;
+            userProgress.Save();
         }
 
 
-        public static void checkProblemAchievements(SBUserProgressData _userProgress)
+        public static void checkProblemAchievements(SBUserProgressData userProgress)
         {
-            if (_userProgress.OilSpilled >= 10000) postAchievement("OIL_SPILLER");
-            if (_userProgress.OilSpilled >= 50000) postAchievement("OIL_SPILL_GOD");
+            if (userProgress.OilSpilled >= 10000) postAchievement("OIL_SPILLER");
+            if (userProgress.OilSpilled >= 50000) postAchievement("OIL_SPILL_GOD");
         }
 
 
-        public static int checkStarsAchievements(SBUserProgressData _userProgressData)
+        public static int checkStarsAchievements(SBUserProgressData userProgress)
         {
             int allStars = 0;
 
@@ -51,7 +51,7 @@ namespace lanritor
             {
                 foreach (var level in chapter.levels)
                 {
-                    var levelStatistic = _userProgressData.LevelStatistic(level);
+                    var levelStatistic = userProgress.LevelStatistic(level);
                     if (levelStatistic != null)
                     {
                         allStars += levelStatistic.Stars;

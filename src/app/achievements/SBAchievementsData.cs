@@ -34,7 +34,7 @@ using Sce.PlayStation.Core.Input;
 
 
 	public struct sbAchievementsData {
-		public int usedGraviyButtons;
+		public int usedGravityButtons;
 		public int usedFans;
 		public int usedMagnets;
 		public int oilSpilled;

@@ -35,7 +35,7 @@ namespace lanritor
             _shape.e = 0.0f;
             _shape.data = this;
             
-            _radius = (float)img.rect.width * 0.5f;
+            _radius = img.rect.width * 0.5f;
             _steps = 0;
         }
         
