@@ -33,13 +33,13 @@ namespace lanritor
                 foreach (var child in node.children) {
                     var textNode = child as FXSvgText;
                     if (textNode != null) {
-                        var label = FXSpriteHelper.labelFromNode(textNode, "res/fonts/earth_black_24_2.fnt", screen, SETTINGS.HITS_Z);
+                        var label = FXSpriteHelper.labelFromNode(textNode, "res/fonts/earth_black_24_2.fnt", screen, SETTINGS.HINTS_Z);
                         _labels.Add(label);
                     }
                                     
                     var imageNode = child as FXSvgImage;
                     if (imageNode != null) {
-                        var sprite = FXSpriteHelper.spriteFromTransformedImageNode(imageNode, SBShared.Shared().atlas, SETTINGS.HITS_Z);
+                        var sprite = FXSpriteHelper.spriteFromTransformedImageNode(imageNode, SBShared.Shared().atlas, SETTINGS.HINTS_Z);
                         _sprites.Add(sprite);
                         
                         checkElementSprite (imageNode, sprite);
@@ -49,13 +49,13 @@ namespace lanritor
             
             var textNode2 = node as FXSvgText;
             if (textNode2 != null) {
-                var label = FXSpriteHelper.labelFromNode(textNode2, "res/fonts/earth_black_24_2.fnt", screen, SETTINGS.HITS_Z);
+                var label = FXSpriteHelper.labelFromNode(textNode2, "res/fonts/earth_black_24_2.fnt", screen, SETTINGS.HINTS_Z);
                 _labels.Add(label);
             }
             
             var imageNode2 = node as FXSvgImage;
             if (imageNode2 != null) {
-                var sprite = FXSpriteHelper.spriteFromTransformedImageNode(imageNode2, SBShared.Shared().atlas, SETTINGS.HITS_Z);
+                var sprite = FXSpriteHelper.spriteFromTransformedImageNode(imageNode2, SBShared.Shared().atlas, SETTINGS.HINTS_Z);
                 _sprites.Add(sprite);
                 
                 checkElementSprite (imageNode2, sprite);
@@ -241,11 +241,11 @@ namespace lanritor
         }
         
         public bool isComplete(SBSceneObjects objects) {
-            foreach (SBSceneObject object1 in objects.objects) {
-                if (object1.type == _completeObjType) {
-                    if (Vector2.Distance(_completePos, object1.pos) < _completeDist) {
+            foreach (SBSceneObject sceneObject in objects.objects) {
+                if (sceneObject.type == _completeObjType) {
+                    if (Vector2.Distance(_completePos, sceneObject.pos) < _completeDist) {
                         if (_completeRotation != 0) {
-                            var objRot = CCMath.RadiansToDegrees(object1.rotation());
+                            var objRot = CCMath.RadiansToDegrees(sceneObject.rotation());
                             if ((Math.Abs ((int)(objRot - _completeRotation)) + 10) % 180 < 20) {
                                 return true;
                             }
@@ -287,16 +287,16 @@ namespace lanritor
             _currentTime = 0;
             _flick.init(20, 0.02f, 2, 5);
             
-            var color = (byte)_fadeInOut.init(0, 255, 500, 1);
+            var opacity = (byte)_fadeInOut.init(0, 255, 500, 1);
 
             
             foreach (var label in _labels) {
-                label.Opacity = color;
+                label.Opacity = opacity;
                 label.visible = true;
             }
             
             foreach (var sprite in _sprites) {
-                sprite.opacity = color;
+                sprite.opacity = opacity;
                 sprite.visible = true;
             }
             
@@ -327,7 +327,7 @@ namespace lanritor
             var tokens = hintIDAndDelay.Split (new char [] {','});
             
             var hintID = tokens[0];
-            var delay = Single.Parse (tokens[1], System.Globalization.CultureInfo.InvariantCulture);
+            var delay = Single.Parse (tokens[1], CultureInfo.InvariantCulture);
             
             foreach (var hint in container.allHints) {
                 if (string.Equals(hint.hintID, hintID)) {
@@ -400,7 +400,7 @@ namespace lanritor
 
         
         public void setInputDelay(string delay) {
-            container.scene.setInputDelay(Single.Parse(delay, System.Globalization.CultureInfo.InvariantCulture));
+            container.scene.setInputDelay(Single.Parse(delay, CultureInfo.InvariantCulture));
         }
         
         public void enableAllExceptMenuButton() {
@@ -409,7 +409,7 @@ namespace lanritor
         
         public void draw() {
             foreach (var label in _labels) {
-                ((Sce.PlayStation.HighLevel.GameEngine2D.Node)label).DrawHierarchy();
+                label.DrawHierarchy();
             }
         }
         public bool visible;

@@ -43,10 +43,10 @@ namespace lanritor
                 }
             }
 
-            _arrowTR = FXSpriteHelper.spriteFromName("hint_arrow", SBShared.Shared().atlas, SETTINGS.HITS_Z);
-            _arrowTL = FXSpriteHelper.spriteFromName("hint_arrow", SBShared.Shared().atlas, SETTINGS.HITS_Z);
-            _arrowBR = FXSpriteHelper.spriteFromName("hint_arrow", SBShared.Shared().atlas, SETTINGS.HITS_Z);
-            _arrowBL = FXSpriteHelper.spriteFromName("hint_arrow", SBShared.Shared().atlas, SETTINGS.HITS_Z);
+            _arrowTR = FXSpriteHelper.spriteFromName("hint_arrow", SBShared.Shared().atlas, SETTINGS.HINTS_Z);
+            _arrowTL = FXSpriteHelper.spriteFromName("hint_arrow", SBShared.Shared().atlas, SETTINGS.HINTS_Z);
+            _arrowBR = FXSpriteHelper.spriteFromName("hint_arrow", SBShared.Shared().atlas, SETTINGS.HINTS_Z);
+            _arrowBL = FXSpriteHelper.spriteFromName("hint_arrow", SBShared.Shared().atlas, SETTINGS.HINTS_Z);
 
             _arrowTR.visible = _arrowTL.visible = _arrowBR.visible = _arrowBL.visible = false;
             _arrowTR.anchorPoint = _arrowTL.anchorPoint = _arrowBR.anchorPoint = _arrowBL.anchorPoint = new Vector2(0.5f, 0.0f); 
@@ -78,7 +78,7 @@ namespace lanritor
                 _arrowTR.scale = _arrowTL.scale = _arrowBR.scale = _arrowBL.scale = (1.0f + (float)Math.Cos(20.0f * _onDemandHintDt) * HINT_ARROW_FLICK_SIZE * t) * SETTINGS.spriteScale;
             }
             else {
-                float opacity = (float)_arrowBL.opacity - 255.0f*dt;
+                float opacity = _arrowBL.opacity - 255.0f*dt;
 
                 _arrowTR.opacity = _arrowTL.opacity = _arrowBR.opacity = _arrowBL.opacity = (byte)opacity;
 

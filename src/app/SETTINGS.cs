@@ -41,7 +41,7 @@ namespace lanritor
 		
 		public static int BLACK_BORDER_Z = 100;
 		public static int GOAL_Z = 101;
-		public static int HITS_Z = 101;
+		public static int HINTS_Z = 101;
 		
 		public static int INVENTORY_Z_INITIAL = 102;
 		public static int INVENTORY_Z = SETTINGS.INVENTORY_Z_INITIAL;

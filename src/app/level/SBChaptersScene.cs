@@ -89,7 +89,7 @@ namespace lanritor
             _playBgMusic = playBgMusic;
             _askForRate = askForRate;
 
-            _screenLayer = new CCLayer();;
+            _screenLayer = new CCLayer();
             AddChild(_screenLayer, -2); 
 
             _chaptersLayer = new CCLayer();
@@ -107,13 +107,13 @@ namespace lanritor
             CCSpriteAtlas spriteAtlasChapters = CCSpriteAtlas.create("res/ui/chapters.png");
             _chaptersLayer.AddChild(spriteAtlasChapters);
 
-            Sce.PlayStation.Core.Imaging.ImageRect rectChapter = SBShared.Map.rectForNamedSprite("chapter1_icon");
+            ImageRect rectChapter = SBShared.Map.rectForNamedSprite("chapter1_icon");
             _chaptersMenu = new FXMenu();
             _screenMenu = new FXMenu();
             _agMenu = new FXMenu();
             _agMenu.disabled = true;
-            Sce.PlayStation.Core.Imaging.ImageRect rectChapterTmp;
-            rectChapterTmp = new Sce.PlayStation.Core.Imaging.ImageRect();
+            ImageRect rectChapterTmp;
+            rectChapterTmp = new ImageRect();
 
             rectChapterTmp.Width = (int)(rectChapter.Width * SETTINGS.spriteScale);
             rectChapterTmp.Height = (int)(rectChapter.Height * SETTINGS.spriteScale);
@@ -265,8 +265,8 @@ namespace lanritor
                 }
             }
 
-            int starsTmp = SBShared.Shared().antigravityMode ? _totalAntigravityStars : _totalStars, possibleTmp = SBShared.Shared().antigravityMode ? _antigravityPossibleStars : _possibleStars;
-            _starLabel = CCBMFontLabel.create(string.Format("{0}/{1}", starsTmp, possibleTmp), "res/fonts/earth_white_35.fnt");
+            int starsToShow = SBShared.Shared().antigravityMode ? _totalAntigravityStars : _totalStars, possibleStarsToShow = SBShared.Shared().antigravityMode ? _antigravityPossibleStars : _possibleStars;
+            _starLabel = CCBMFontLabel.create(string.Format("{0}/{1}", starsToShow, possibleStarsToShow), "res/fonts/earth_white_35.fnt");
             _screenLayer.AddChild(_starLabel);
             _starLabel.anchorPoint = new Vector2(1.0f, 0.5f);
             _starLabel.position = new Vector2(475, 304);
@@ -319,7 +319,7 @@ namespace lanritor
             if (_antigravityRotateEffect.active)
             {
                 float value = _antigravityRotateEffect.step(dt);
-                _antigravity.rotation = (float)value;
+                _antigravity.rotation = value;
 
                 for (int i = 0; i < SBChapter.ChaptersCount; ++i)                
                 {

@@ -14,21 +14,21 @@ namespace lanritor
         
         public SBCreditsScene()
         {
-            CCSprite _bg = CCSprite.SpriteWithFile("res/backgrounds/credits_bg.png");
-            AddChild(_bg);
-			_bg.anchorPoint = Vector2.Zero;
-			_bg.position = Vector2.Zero;
-			_bg.scale = SETTINGS.spriteScale;
-            _bg.scaleX *= 1.01f;
+            CCSprite bg = CCSprite.SpriteWithFile("res/backgrounds/credits_bg.png");
+            AddChild(bg);
+			bg.anchorPoint = Vector2.Zero;
+			bg.position = Vector2.Zero;
+			bg.scale = SETTINGS.spriteScale;
+            bg.scaleX *= 1.01f;
 
-            CCSprite _credits = CCSprite.SpriteWithFile("res/credits"+AppResources.RES.languageSufix+".png");
-            AddChild(_credits);
-			_credits.position = new Vector2(240, 205);
-			_credits.scale = SETTINGS.spriteScale;
+            CCSprite credits = CCSprite.SpriteWithFile("res/credits"+AppResources.RES.languageSufix+".png");
+            AddChild(credits);
+			credits.position = new Vector2(240, 205);
+			credits.scale = SETTINGS.spriteScale;
 
-            CCSprite _backBtnSprite = addBackButton(this, 0);            
+            CCSprite backButton = addBackButton(this, 0);            
             _screenMenu = new FXMenu();
-            _screenMenu.AddItemWithSprite(BACK_BUTTON, _backBtnSprite, 10);
+            _screenMenu.AddItemWithSprite(BACK_BUTTON, backButton, 10);
 
             FXSpriteHelper.addScreenBordersFromResFiles(this, int.MaxValue);
         }

@@ -66,34 +66,34 @@ namespace lanritor
             if (_count > 2)
             {
                 _dt += _stepDt;
-                SBCutSceneStep _currentStep = null;
-                float _time = 0;
+                SBCutSceneStep currentStep = null;
+                float time = 0;
                 //Find current step
 
-                foreach (var _step in _steps)
+                foreach (var step in _steps)
                 {
-                    float _timeStart = _time;
-                    float _timeEnd = _time + _step.duration;
-                    _time += _step.duration;
+                    float timeStart = time;
+                    float timeEnd = time + step.duration;
+                    time += step.duration;
 
-                    if (_timeStart <= _dt && _timeEnd > _dt)
+                    if (timeStart <= _dt && timeEnd > _dt)
                     {
-                        _currentStep = _step;
-                        _step.durationToEnd = _time - _dt;
+                        currentStep = step;
+                        step.durationToEnd = time - _dt;
                         break;
                     }
                 }
-                if (_currentStep != null)
+                if (currentStep != null)
                 {
-                    if (_lastStep != _currentStep)
+                    if (_lastStep != currentStep)
                     {
                         if (_lastStep != null)
                             _lastStep.onStop(this);
-                        _currentStep.onStart(this);
+                        currentStep.onStart(this);
                     }
 
-                    _currentStep.step(this);
-                    _lastStep = _currentStep;
+                    currentStep.step(this);
+                    _lastStep = currentStep;
                 }
                 else
                 {
@@ -117,7 +117,7 @@ namespace lanritor
             _camera = pos;
         }
 
-        public void updateOpactiy(CCSprite node, float deltaOpacity)
+        public void updateOpacity(CCSprite node, float deltaOpacity)
         {
             float opacity = node.opacity + deltaOpacity;
             if (opacity > 255)

@@ -37,7 +37,7 @@ namespace lanritor
  
 			_steps.Add(new SBCutSceneStep(4.0f, new FXDelegate<SBCutSceneEndGame>("scene1Start"), new FXDelegate<SBCutSceneEndGame>("scene1Step"), new FXDelegate<SBCutSceneEndGame>("scene1Stop")));
 			_steps.Add(new SBCutSceneStep(4.0f, new FXDelegate<SBCutSceneEndGame>("scrollToScene2Start"), new FXDelegate<SBCutSceneEndGame>("scrollToScene2"), new FXDelegate<SBCutSceneEndGame>("scrollToScene2Stop")));
-			_steps.Add(new SBCutSceneStep(4.0f, new FXDelegate<SBCutSceneEndGame>((string)null), new FXDelegate<SBCutSceneEndGame>("scene2Step"), new FXDelegate<SBCutSceneEndGame>((string)null)));
+			_steps.Add(new SBCutSceneStep(4.0f, new FXDelegate<SBCutSceneEndGame>(null), new FXDelegate<SBCutSceneEndGame>("scene2Step"), new FXDelegate<SBCutSceneEndGame>(null)));
 			_steps.Add(new SBCutSceneStep(2.0f, new FXDelegate<SBCutSceneEndGame>("fadeToBlackStart"), new FXDelegate<SBCutSceneEndGame>("fadeToBlack"),  new FXDelegate<SBCutSceneEndGame>("runNextScene")));
 		}
 
@@ -63,7 +63,7 @@ namespace lanritor
 		{
 			_screen1.scale -= (_stepDt*(SETTINGS.spriteScale*0.05f)/step.duration);
 			
-			updateOpactiy(_overlay, -_stepDt*(500/step.duration));
+			updateOpacity(_overlay, -_stepDt*(500/step.duration));
 		}
 		
 		// Scene 2
@@ -100,7 +100,7 @@ namespace lanritor
 		
 		public void fadeToBlack(SBCutSceneStep step)
 		{
-			updateOpactiy(_overlay, _stepDt*(255/step.duration));
+			updateOpacity(_overlay, _stepDt*(255/step.duration));
 		}
 		
 		public void fadeToBlackStop()

@@ -64,11 +64,11 @@ namespace lanritor
 
             _steps.Add(new SBCutSceneStep(3.5f, new FXDelegate<SBCutSceneStartGame>("scene1Start"), new FXDelegate<SBCutSceneStartGame>("scene1Step"), new FXDelegate<SBCutSceneStartGame>("scene1Stop")));
             _steps.Add(new SBCutSceneStep(3.0f, new FXDelegate<SBCutSceneStartGame>("scrollToScene2Start"), new FXDelegate<SBCutSceneStartGame>("scrollToScene2"), new FXDelegate<SBCutSceneStartGame>("scrollToScene2Stop")));
-            _steps.Add(new SBCutSceneStep(4.0f, new FXDelegate<SBCutSceneStartGame>((string)null), new FXDelegate<SBCutSceneStartGame>("scene2Step"), new FXDelegate<SBCutSceneStartGame>((string)null)));
+            _steps.Add(new SBCutSceneStep(4.0f, new FXDelegate<SBCutSceneStartGame>(null), new FXDelegate<SBCutSceneStartGame>("scene2Step"), new FXDelegate<SBCutSceneStartGame>(null)));
             _steps.Add(new SBCutSceneStep(3.0f, new FXDelegate<SBCutSceneStartGame>("scrollToScene3Start"), new FXDelegate<SBCutSceneStartGame>("scrollToScene3"), new FXDelegate<SBCutSceneStartGame>("scrollToScene3Stop")));
-            _steps.Add(new SBCutSceneStep(4.0f, new FXDelegate<SBCutSceneStartGame>((string)null), new FXDelegate<SBCutSceneStartGame>("scene3Step"), new FXDelegate<SBCutSceneStartGame>((string)null)));
+            _steps.Add(new SBCutSceneStep(4.0f, new FXDelegate<SBCutSceneStartGame>(null), new FXDelegate<SBCutSceneStartGame>("scene3Step"), new FXDelegate<SBCutSceneStartGame>(null)));
             _steps.Add(new SBCutSceneStep(1f, new FXDelegate<SBCutSceneStartGame>("fadeToBlackStart"), new FXDelegate<SBCutSceneStartGame>("fadeToBlack"), new FXDelegate<SBCutSceneStartGame>("fadeToBlackStop")));
-            _steps.Add(new SBCutSceneStep(1f, new FXDelegate<SBCutSceneStartGame>((string)null), new FXDelegate<SBCutSceneStartGame>("hideTextStep"), new FXDelegate<SBCutSceneStartGame>("runNextScene")));
+            _steps.Add(new SBCutSceneStep(1f, new FXDelegate<SBCutSceneStartGame>(null), new FXDelegate<SBCutSceneStartGame>("hideTextStep"), new FXDelegate<SBCutSceneStartGame>("runNextScene")));
             
             if (!_musicOff)
                 SBSounds.loadMusic(sbSoundTypes.SOUND_BG_STORY);
@@ -153,9 +153,9 @@ namespace lanritor
 
         public void scrollToScene2(SBCutSceneStep step)
         {
-            float _speed = SETTINGS.coordinateScreenSize.Y * SETTINGS.Scale / step.duration;
-            float _speedDelta = _stepDt * _speed;
-            moveCamera(new Vector2(0, -_speedDelta));
+            float speed = SETTINGS.coordinateScreenSize.Y * SETTINGS.Scale / step.duration;
+            float speedDelta = _stepDt * speed;
+            moveCamera(new Vector2(0, -speedDelta));
         }
         public void scrollToScene2Stop()
         {
@@ -174,17 +174,17 @@ namespace lanritor
 
         public void scrollToScene3(SBCutSceneStep step)
         {
-            float _speed = SETTINGS.coordinateScreenSize.Y * SETTINGS.Scale / step.duration;
-            float _speedDelta = _stepDt * _speed;
-            moveCamera(new Vector2(0, -_speedDelta));
+            float speed = SETTINGS.coordinateScreenSize.Y * SETTINGS.Scale / step.duration;
+            float speedDelta = _stepDt * speed;
+            moveCamera(new Vector2(0, -speedDelta));
         }
         public void scrollToScene3Stop()
         {
             setCamera(new Vector2(0, -SETTINGS.coordinateScreenSize.Y * 2 * SETTINGS.Scale));
 
-            Vector2 _center = new Vector2(0, 0);
+            Vector2 center = new Vector2(0, 0);
             _screen3Text.visible = true;
-            _screen3Text.position = Vector2.Subtract(Vector2.Multiply(new Vector2(150, -380), SETTINGS.scaleX), _center);
+            _screen3Text.position = Vector2.Subtract(Vector2.Multiply(new Vector2(150, -380), SETTINGS.scaleX), center);
             _screen3Text.rotation = -10;
         }
 
@@ -195,9 +195,9 @@ namespace lanritor
             
             if (step.durationToEnd < 1.75)
             {
-                Vector2 _center = new Vector2(0, 0);
+                Vector2 center = new Vector2(0, 0);
                 _screen4Text.visible = true;
-                _screen4Text.position = Vector2.Subtract(Vector2.Multiply(new Vector2(170, -430), SETTINGS.scaleX), _center);
+                _screen4Text.position = Vector2.Subtract(Vector2.Multiply(new Vector2(170, -430), SETTINGS.scaleX), center);
                 _screen4Text.rotation = -10;
                 _screen4Text.scale = SETTINGS.spriteScale + dx;
             }
@@ -211,8 +211,8 @@ namespace lanritor
 		}
         public void fadeToBlack(SBCutSceneStep step)
         {
-            float _opacity = 255.0f;
-            updateOpactiy(_overlay, _stepDt * (_opacity / step.duration));
+            float opacity = 255.0f;
+            updateOpacity(_overlay, _stepDt * (opacity / step.duration));
 
             float dx = _flick.step(_stepDt);
             _screen3Text.scale = SETTINGS.spriteScale + dx;
@@ -232,8 +232,8 @@ namespace lanritor
         }
         public void hideTextStep(SBCutSceneStep step)
         {
-            float _opacity = 255.0f;
-            updateOpactiy(_screen3Text, -_stepDt * (_opacity / step.duration));
+            float opacity = 255.0f;
+            updateOpacity(_screen3Text, -_stepDt * (opacity / step.duration));
             _screen4Text.opacity = _screen3Text.opacity;
         }
 

@@ -139,7 +139,7 @@ namespace lanritor
 			_starsLabel = CCBMFontLabel.create(String.Format("{0}/{1}",starsToShow,_possibleStars),"res/fonts/earth_white_35.fnt");
 			_screenLayer.AddChild(_starsLabel);
 			_starsLabel.anchorPoint = new Vector2(1,0.5f);
-			_starsLabel.position = new Sce.PlayStation.Core.Vector2(480 - 5,304);
+			_starsLabel.position = new Vector2(480 - 5,304);
 			_starsLabel.ScaleXY = SETTINGS.spriteScale;
 			
 			_star = FXSpriteHelper.spriteFromName("star_total",_screenSheet);
@@ -163,15 +163,15 @@ namespace lanritor
 			
 			ImageRect icoRect = SBShared.Map.rectForNamedSprite("level_icons_1");
 			
-			float [] rotationz = new float[]{-5,5,-3,3};
+			float [] rotations = new float[]{-5,5,-3,3};
 			string [] connectors = new string[]{"connector","connector_neg","connector","connector_neg"};
-			ImageRect connRect = new ImageRect(0,0,icoRect.Width,icoRect.Height);
+			ImageRect levelItemRect = new ImageRect(0,0,icoRect.Width,icoRect.Height);
 			
 			_totalStars = 0;
 			_antigravityTotalStars = 0;
 			
 			int i = 0;
-			bool lastLocked = true;
+			bool previousLevelCompleted = true;
 			foreach(string level in _chapter.levels)
 			{
 				_antigravityLevelsStars[i] = 0;
@@ -179,7 +179,7 @@ namespace lanritor
 			
 				bool completed = progressData.CompletedLevel(level) || progressData.CompletedAntigravityLevel(level);
 				
-				bool locked = !lastLocked;
+				bool locked = !previousLevelCompleted;
 				
 				if (SETTINGS.UNLOCK_ALL_LEVELS)
 				locked = false;
@@ -198,9 +198,9 @@ namespace lanritor
 					_antigravityTotalStars += stat.StarsAntigravity;
 				}
 				
-				CreateLevelUI(level,i,locked,rotationz[i%4],connectorName,connRect,stat,isCurrentLevel);
+				CreateLevelUI(level,i,locked,rotations[i%4],connectorName,levelItemRect,stat,isCurrentLevel);
 				
-				lastLocked = completed;
+				previousLevelCompleted = completed;
 				
 				i++;
 			}
@@ -271,8 +271,8 @@ namespace lanritor
 				
 				_levelsMenu.AddItem (levelNumber,new ImageRect((int)tl.X,(int)tl.Y,(int)s.X,(int)s.Y),null);
 				
-				float sin = (float)Math.Sin((double)CCMath.DegreesToRadians(_levelIcons[levelNumber].rotation));
-				float cos = (float)Math.Cos((double)CCMath.DegreesToRadians(_levelIcons[levelNumber].rotation));
+				float sin = (float)Math.Sin(CCMath.DegreesToRadians(_levelIcons[levelNumber].rotation));
+				float cos = (float)Math.Cos(CCMath.DegreesToRadians(_levelIcons[levelNumber].rotation));
 				
 				int starsToShow = 0;
 				
@@ -397,7 +397,7 @@ namespace lanritor
 				}
 			}
 			
-			float [] rotationz = new float[]{-5,5,-3,3};
+			float [] rotations = new float[]{-5,5,-3,3};
 			
 			if (_antigravityRotateEffect.active)
 			{
@@ -407,8 +407,8 @@ namespace lanritor
 				{
 					if (_levelIcons[i]!=null)
 					{
-						_levelIcons[i].rotation = rot + rotationz[i%4];
-						_levelIconsBorders[i].rotation = rot + rotationz[i%4];
+						_levelIcons[i].rotation = rot + rotations[i%4];
+						_levelIconsBorders[i].rotation = rot + rotations[i%4];
 					}
 				}
 			}
@@ -421,7 +421,7 @@ namespace lanritor
 				for(int i = 0;i < _chapter.levels.Count;i++)
 				{
 					if (_levelStarsIcons[i]!=null)
-						_levelStarsIcons[i].rotation = rot + rotationz[i%4];
+						_levelStarsIcons[i].rotation = rot + rotations[i%4];
 				}
 				
 			}

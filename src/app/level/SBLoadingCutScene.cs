@@ -22,10 +22,10 @@ namespace lanritor
 
         private SBLoadingCutScene(bool touchEnabled, System.Type cutSceneClass)
         {
-            CCBMFontLabel _loadingText = CCBMFontLabel.create(AppResources.RES.Loading, "res/fonts/earth_white_55.fnt");
-            AddChild(_loadingText);
-			_loadingText.position = new Sce.PlayStation.Core.Vector2(240, 160);
-            _loadingText.ScaleXY = SETTINGS.spriteScale;
+            CCBMFontLabel loadingText = CCBMFontLabel.create(AppResources.RES.Loading, "res/fonts/earth_white_55.fnt");
+            AddChild(loadingText);
+			loadingText.position = new Vector2(240, 160);
+            loadingText.ScaleXY = SETTINGS.spriteScale;
             _visitCount = 0;
 
             _touchEnabled = touchEnabled;
@@ -36,8 +36,8 @@ namespace lanritor
         {
             if (_visitCount > 10)
             {
-                SBCutScene _cutScene = (SBCutScene)System.Activator.CreateInstance(_cutSceneClass, new object[] { _touchEnabled });
-				Director.Instance.ReplaceScene(_cutScene);
+                SBCutScene cutScene = (SBCutScene)System.Activator.CreateInstance(_cutSceneClass, new object[] { _touchEnabled });
+				Director.Instance.ReplaceScene(cutScene);
             }
             base.Visit(dt);
             _visitCount++;
