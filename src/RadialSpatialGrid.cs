@@ -29,14 +29,11 @@ namespace lanritor {
             zeroPoint = new Vector2(-10.0F,-10.0F);
             _radialParticles = new RadialParticleData[_capacity];
             _radialDataIndexes = new int[capacity];
-            var k = 10000;
+            allPairs.pairs = new FGPair[10000];
 
-            allPairs.pairs = new FGPair[k];
-
-            var k2 = _capacity-1;
             particlesNeighbors = new FGNeighbours[_capacity];
             for (int i=0;i<_capacity;i++) {
-                particlesNeighbors[i].neighbours = new short[k2];
+                particlesNeighbors[i].neighbours = new short[_capacity-1];
             }
         }
 
@@ -44,9 +41,6 @@ namespace lanritor {
             var position = zeroPoint;
             int maxWidth = 10;
             float wStep = _distance/maxWidth;
-
-            List<short> toFind = new List<short>();
-            toFind.ToArray();
 
             allPairs.count = 0;
             for (short i=0;i<RCOUNT;i++) _rCount[i] = 0;
@@ -70,8 +64,8 @@ namespace lanritor {
             }
 
             System.Array.Sort(_radialDataIndexes, 0, num);
-            int c = 0x3ff;
-            for (short i=0;i<num;i++) _radialDataIndexes[i] = _radialDataIndexes[i]&c;
+            int indexMask = 0x3ff;
+            for (short i=0;i<num;i++) _radialDataIndexes[i] = _radialDataIndexes[i]&indexMask;
 
             for (int i=0;i<RCOUNT-1;i++) _rCount[i+1]+= _rCount[i];
 

@@ -8,8 +8,6 @@ using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 
 using lanritor;
 
-using lanritor;
-
 namespace lanritor {
 
 public class FluidRenderer {
@@ -107,23 +105,23 @@ public class FluidRenderer {
         }
 
         if (renderLinks) {
-            float pointsPerLinkFloat = 1.0F/(pointsPerLink+1);
-            int count3 = (MAX_POINTS_TO_RENDER - count)/pointsPerLink;
+            float percentStep = 1.0F/(pointsPerLink+1);
+            int maxLinks = (MAX_POINTS_TO_RENDER - count)/pointsPerLink;
             int linksCount = _fluid.grid.allPairs.count;
-            if (count3 < linksCount)
-                linksCount = count3;
+            if (maxLinks < linksCount)
+                linksCount = maxLinks;
 
             for (int i = 0; i < linksCount; i++) {
                 var p = _fluid.particles[_fluid.grid.allPairs.pairs[i].i1].pos;
                 var p2 = _fluid.particles[_fluid.grid.allPairs.pairs[i].i2].pos;
-                float percent = pointsPerLinkFloat;
+                float percent = percentStep;
                 
                 var len = new Vector2(p2.X-p.X, p2.Y-p.Y);
                 
                 for (int j = 0; j < pointsPerLink; j++) {
                     _onlyPositions[_toDrawCount].X = p.X + len.X * percent;
                     _onlyPositions[_toDrawCount++].Y = p.Y + len.Y * percent;
-                    percent += pointsPerLinkFloat;
+                    percent += percentStep;
                 }
             }
         }
@@ -149,12 +147,11 @@ public class FluidRenderer {
     }
 
     void updatePositionsAndColors() {
-        int _count = _fluid.particlesCount;
-        float distance = _fluid.h;
+        int count = _fluid.particlesCount;
 
         _toDrawCount = 0;
 
-        for(int i =0;i<_count;i++) {
+        for(int i =0;i<count;i++) {
             _realColors[i] = SBColorHelpers.fgColorToColor(_fluid.particles[i].color);
 
             if (_fluid.grid.particlesNeighbors[i].count>0) { // draw points only with links
@@ -164,11 +161,11 @@ public class FluidRenderer {
         }
 
         if (renderLinks) {
-            float pointsPerLinkFloat = 1.0F/(pointsPerLink+1);
-            int count3 = (MAX_POINTS_TO_RENDER - _count)/pointsPerLink;
+            float percentStep = 1.0F/(pointsPerLink+1);
+            int maxLinks = (MAX_POINTS_TO_RENDER - count)/pointsPerLink;
             var linksCount = _fluid.grid.allPairs.count;
-            if (count3 < linksCount)
-                linksCount = count3;
+            if (maxLinks < linksCount)
+                linksCount = maxLinks;
 
             for (int i = 0; i < linksCount; i++) {
                 var i1 = _fluid.grid.allPairs.pairs[i].i1;
@@ -192,29 +189,29 @@ public class FluidRenderer {
                 } else {
                     __blendedColor.W = 255;
                 
-                    float blended1, blended2, blended3, blended4, blended5, blended6;
+                    float inverse1X, inverse2X, inverse1Y, inverse2Y, inverse1Z, inverse2Z;
 
-                    blended1 = 255 - color1.X;
-                    blended2 = 255 - color2.X;
-                    blended3 = 255 - color1.Y;
-                    blended4 = 255 - color2.Y;
-                    blended5 = 255 - color1.Z;
-                    blended6 = 255 - color2.Z;
+                    inverse1X = 255 - color1.X;
+                    inverse2X = 255 - color2.X;
+                    inverse1Y = 255 - color1.Y;
+                    inverse2Y = 255 - color2.Y;
+                    inverse1Z = 255 - color1.Z;
+                    inverse2Z = 255 - color2.Z;
 
-                    __blendedColor.X = (byte)(255 - System.Math.Sqrt((blended1*blended1+blended2*blended2)*0.5F));
-                    __blendedColor.Y = (byte)(255 - System.Math.Sqrt((blended3*blended3+blended4*blended4)*0.5F));
-                    __blendedColor.Z = (byte)(255 - System.Math.Sqrt((blended5*blended5+blended6*blended6)*0.5F));
+                    __blendedColor.X = (byte)(255 - System.Math.Sqrt((inverse1X*inverse1X+inverse2X*inverse2X)*0.5F));
+                    __blendedColor.Y = (byte)(255 - System.Math.Sqrt((inverse1Y*inverse1Y+inverse2Y*inverse2Y)*0.5F));
+                    __blendedColor.Z = (byte)(255 - System.Math.Sqrt((inverse1Z*inverse1Z+inverse2Z*inverse2Z)*0.5F));
                     __blendedColor2 = __blendedColor;
                 }
 
-                float percent = pointsPerLinkFloat;
+                float percent = percentStep;
                 var len = new Vector2(p2.X-p.X, p2.Y-p.Y);
 
                 for (int j = 0; j < pointsPerLink; j++) {
                     _points[_toDrawCount].pos.X = p.X + len.X * percent;
                     _points[_toDrawCount].pos.Y = p.Y + len.Y * percent;
                     _points[_toDrawCount++].colors = j==0?__blendedColor:__blendedColor2;
-                    percent += pointsPerLinkFloat;
+                    percent += percentStep;
                 }
             }
         }

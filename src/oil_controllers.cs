@@ -17,27 +17,27 @@ namespace lanritor {
         Fluid fluid;
         ImageRect rect;
 
-        public FGFluidBoundary (Fluid fluid, ImageRect ImageRect) {
+        public FGFluidBoundary (Fluid fluid, ImageRect rect) {
             this.fluid = fluid;
-            rect = ImageRect;
+            this.rect = rect;
             countLostOilTowardsAchievements = false;
         }
 
         public void step () {
 
             var count = fluid.particlesCount;
-            int countDeletedPaticles = 0;
+            int countDeletedParticles = 0;
             for (short i=0;i<count;i++) {
                 var p = fluid.particles [i];
                 if (!CCMath.pointInRect (rect, p.pos)) {
                     fluid.deleteParticle (i);
                     if(countLostOilTowardsAchievements)
-                        countDeletedPaticles++;
+                        countDeletedParticles++;
                 }
             }
 
-            if(countDeletedPaticles>0)
-                SBAchievements.checkSpillAchievements (countDeletedPaticles);
+            if(countDeletedParticles>0)
+                SBAchievements.checkSpillAchievements (countDeletedParticles);
         }
     }
 

@@ -6,16 +6,16 @@ namespace lanritor
 {
 	public class CCMath
 	{
-		public static float M_PI = (float)3.1415926535897932385f;
-		public static float M_2PI = (float)2 * M_PI;
-		public static float M_PI_2 = (float)M_PI / 2;
-		public static float M_PI_4 = (float)M_PI / 4;
+		public static float M_PI = 3.1415926535897932385f;
+		public static float M_2PI = 2 * M_PI;
+		public static float M_PI_2 = M_PI / 2;
+		public static float M_PI_4 = M_PI / 4;
 
 		private static Random __rand = new Random((int)DateTime.Now.TimeOfDay.TotalSeconds);
 		
 		public static float DegreesToRadians(float degrees)
 		{
-			return degrees * (M_PI / (float)180.0);
+			return degrees * (M_PI / 180.0f);
 		}
 
 		public static float RadiansToDegrees(float rad)
@@ -31,7 +31,7 @@ namespace lanritor
 
 		public static double ccpToAngle(Vector2 v)
 		{
-			return Math.Atan2((double)v.Y, (double)v.X);
+			return Math.Atan2(v.Y, v.X);
 		}
 		
 		public static float ccpAngleSigned(Vector2 a, Vector2 b)
@@ -39,7 +39,7 @@ namespace lanritor
 			Vector2 a2 = Vector2.Normalize(a);
 			Vector2 b2 = Vector2.Normalize(b);
 
-			float angle = (float)Math.Atan2((double)(a2.X * b2.Y - a2.Y * b2.X), (double)Vector2.Dot(a2, b2));
+			float angle = (float)Math.Atan2(a2.X * b2.Y - a2.Y * b2.X, Vector2.Dot(a2, b2));
 
 			if (Math.Abs(angle) < float.Epsilon)
 				 return (0.0f);
@@ -120,7 +120,7 @@ namespace lanritor
 
 		public static Vector2 rectCenter(ImageRect rect)
 		{
-			return new Vector2((float)rect.X + (float)rect.Width * (float)0.5, (float)rect.Y + (float)rect.Height * (float)0.5);
+			return new Vector2(rect.X + rect.Width * 0.5f, rect.Y + rect.Height * 0.5f);
 		}
 
 		public static bool IsRectIntersects(ImageRect r1, ImageRect r2)

@@ -41,10 +41,10 @@ namespace lanritor
       
         public virtual bool isFull(Fluid fluid)
         {
-            int cap = fluid.particlesCount;
+            int particlesCount = fluid.particlesCount;
             count = 0;
             
-            for (int i = 0; i < cap; i++)
+            for (int i = 0; i < particlesCount; i++)
                 if (_fluidRect.Contains(fluid.particles[i].pos) && fluid.particles[i].color == _color)
                     count++;
             
