@@ -12,7 +12,7 @@ namespace lanritor
 	    public int bottom;
 	};
 	
-	public struct ccDBFontSettings {
+	public struct ccBMFontSettings {
 		public const int MaxChars = 2048;
 	};
 	

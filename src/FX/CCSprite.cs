@@ -70,7 +70,7 @@ namespace lanritor
 			}
 			
 			// Set position and texture
-			mesh.Quad.S = new Vector2 ((float) rect.Width, (float) rect.Height);
+			mesh.Quad.S = new Vector2 (rect.Width, rect.Height);
 			mesh.UV = new TRS (b);
 
 			mesh.atlasW=w;

@@ -85,7 +85,7 @@ namespace lanritor
 			var _vertices = this._vertices;
 			var _indices = this._indices;
 
-			int _spri=-1;
+			int spriteIndex=-1;
 			//
 			// Fill Buffers needed for all sprites
 			//
@@ -95,7 +95,7 @@ namespace lanritor
 				if (!sp.Visible)
 					continue;
 				
-				_spri++;
+				spriteIndex++;
 
 				Matrix3 transf=sp.GetTransform();
 				
@@ -133,8 +133,8 @@ namespace lanritor
 				var F_TL=2;
 				var F_TR=3;
 
-				var indP=_spri * 4;
-				var indI=_spri * 6;
+				var indP=spriteIndex * 4;
+				var indI=spriteIndex * 6;
 
 				// 2 * float     (Position.XY)
 				_vertices[indP + F_BL].pos = p0.Xy;
@@ -149,9 +149,9 @@ namespace lanritor
 				// 4 * float  (Color rgba)
 				Vector4 color;
 				_vertices[indP + F_BL].colors = color = sp.Color;
-				_vertices [indP + F_BR].colors = color = color;
-				_vertices[indP + F_TL].colors = color = color;
-				_vertices[indP + F_TR].colors = color = color;
+				_vertices [indP + F_BR].colors = color;
+				_vertices[indP + F_TL].colors = color;
+				_vertices[indP + F_TR].colors = color;
 
 				_indices [indI+0] = (ushort)(indP);
 				_indices [indI+1] = (ushort)(indP+1);
@@ -175,7 +175,7 @@ namespace lanritor
 			gc.SetTexture (0, TextureInfo.Texture);
 			gc.SetVertexBuffer (0, _vertexBuffer);
 
-			gc.DrawArrays (DrawMode.Triangles, 0, (_spri+1) * 6);
+			gc.DrawArrays (DrawMode.Triangles, 0, (spriteIndex+1) * 6);
 			
 			PopTransform ();
         }

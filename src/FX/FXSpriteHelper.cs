@@ -88,36 +88,36 @@ namespace lanritor
         {
             if (SETTINGS.ScreenOffset.X > 0)
             {
-                CCSprite border_TopOrBottom_1 = FXSpriteHelper.spriteFromName(boxName, atlas, z);
-                CCSprite border_TopOrBottom_2 = FXSpriteHelper.spriteFromName(boxName, atlas, z);
+                CCSprite box_Left_1 = FXSpriteHelper.spriteFromName(boxName, atlas, z);
+                CCSprite box_Left_2 = FXSpriteHelper.spriteFromName(boxName, atlas, z);
                 CCSprite border_Left = FXSpriteHelper.spriteFromName(borderName, atlas, z);
 
-                CCSprite border_TopOrBottom_3 = FXSpriteHelper.spriteFromName(boxName, atlas, z);
-                CCSprite border_TopOrBottom_4 = FXSpriteHelper.spriteFromName(boxName, atlas, z);
+                CCSprite box_Right_1 = FXSpriteHelper.spriteFromName(boxName, atlas, z);
+                CCSprite box_Right_2 = FXSpriteHelper.spriteFromName(boxName, atlas, z);
                 CCSprite border_Right = FXSpriteHelper.spriteFromName(borderName, atlas, z);
 
 
 
-                border_TopOrBottom_1.anchorPoint = new Vector2(1, 0.5f);
-                border_TopOrBottom_1.position = new Vector2(-0.5f, 160);
-                border_TopOrBottom_1.scaleY *= 27;
-                border_TopOrBottom_2.anchorPoint = new Vector2(1, 0.5f);
-                border_TopOrBottom_2.position = new Vector2(-border_TopOrBottom_1.width * SETTINGS.spriteScale * (0.5f), 160);
-                border_TopOrBottom_2.scaleY *= 27;
-                border_TopOrBottom_2.scaleX *= SETTINGS.ScreenOffset.X/20;
+                box_Left_1.anchorPoint = new Vector2(1, 0.5f);
+                box_Left_1.position = new Vector2(-0.5f, 160);
+                box_Left_1.scaleY *= 27;
+                box_Left_2.anchorPoint = new Vector2(1, 0.5f);
+                box_Left_2.position = new Vector2(-box_Left_1.width * SETTINGS.spriteScale * (0.5f), 160);
+                box_Left_2.scaleY *= 27;
+                box_Left_2.scaleX *= SETTINGS.ScreenOffset.X/20;
 
                 border_Left.rotation = 90;
                 border_Left.anchorPoint = new Vector2(0.5f, 0);
                 border_Left.position = new Vector2(-1f, 160);
                 
          
-                border_TopOrBottom_3.anchorPoint = new Vector2(0, 0.5f);
-                border_TopOrBottom_3.position = new Vector2(481, 160);
-                border_TopOrBottom_3.scaleY *= 27;
-                border_TopOrBottom_4.anchorPoint = new Vector2(0, 0.5f);
-                border_TopOrBottom_4.position = new Vector2(481 + border_TopOrBottom_3.width * SETTINGS.spriteScale * (0.5f), 160);
-                border_TopOrBottom_4.scaleY *= 27;
-                border_TopOrBottom_4.scaleX *= SETTINGS.ScreenOffset.X/20;
+                box_Right_1.anchorPoint = new Vector2(0, 0.5f);
+                box_Right_1.position = new Vector2(481, 160);
+                box_Right_1.scaleY *= 27;
+                box_Right_2.anchorPoint = new Vector2(0, 0.5f);
+                box_Right_2.position = new Vector2(481 + box_Right_1.width * SETTINGS.spriteScale * (0.5f), 160);
+                box_Right_2.scaleY *= 27;
+                box_Right_2.scaleX *= SETTINGS.ScreenOffset.X/20;
 
                 border_Right.rotation = -90;
                 border_Right.anchorPoint = new Vector2(0.5f, 0);
@@ -128,44 +128,44 @@ namespace lanritor
         {
             if (SETTINGS.ScreenOffset.X > 0)
             {
-                CCSprite border_TopOrBottom_1 = CCSprite.create("res/black_box.png");
-                CCSprite border_TopOrBottom_2 = CCSprite.create("res/black_box.png");
+                CCSprite box_Left_1 = CCSprite.create("res/black_box.png");
+                CCSprite box_Left_2 = CCSprite.create("res/black_box.png");
                 CCSprite border_Left = CCSprite.create("res/oil_border.png");
                 border_Left.scale = SETTINGS.spriteScale;
 
-                CCSprite border_TopOrBottom_3 = CCSprite.create("res/black_box.png");
-                CCSprite border_TopOrBottom_4 = CCSprite.create("res/black_box.png");
+                CCSprite box_Right_1 = CCSprite.create("res/black_box.png");
+                CCSprite box_Right_2 = CCSprite.create("res/black_box.png");
                 CCSprite border_Right = CCSprite.create("res/oil_border.png");
                 border_Right.scale = SETTINGS.spriteScale;
 
-                parent.AddChild(border_TopOrBottom_1, z);
-                parent.AddChild(border_TopOrBottom_2, z);
+                parent.AddChild(box_Left_1, z);
+                parent.AddChild(box_Left_2, z);
                 parent.AddChild(border_Left, z);
 
-                parent.AddChild(border_TopOrBottom_3, z);
-                parent.AddChild(border_TopOrBottom_4, z);
+                parent.AddChild(box_Right_1, z);
+                parent.AddChild(box_Right_2, z);
                 parent.AddChild(border_Right, z);
 
 
-                border_TopOrBottom_1.anchorPoint = new Vector2(1, 0.5f);
-                border_TopOrBottom_1.position = new Vector2(-1, 160);
-                border_TopOrBottom_1.scaleY *= 27;
-                border_TopOrBottom_2.anchorPoint = new Vector2(1, 0.5f);
-                border_TopOrBottom_2.position = new Vector2(-border_TopOrBottom_1.width * SETTINGS.spriteScale * (0.5f), 160);
-                border_TopOrBottom_2.scaleY *= 27;
-                border_TopOrBottom_2.scaleX *= SETTINGS.ScreenOffset.X/20;
+                box_Left_1.anchorPoint = new Vector2(1, 0.5f);
+                box_Left_1.position = new Vector2(-1, 160);
+                box_Left_1.scaleY *= 27;
+                box_Left_2.anchorPoint = new Vector2(1, 0.5f);
+                box_Left_2.position = new Vector2(-box_Left_1.width * SETTINGS.spriteScale * (0.5f), 160);
+                box_Left_2.scaleY *= 27;
+                box_Left_2.scaleX *= SETTINGS.ScreenOffset.X/20;
 
                 border_Left.rotation = 90;
                 border_Left.anchorPoint = new Vector2(0.5f, 0);
                 border_Left.position = new Vector2(-2f, 160);
                 
-                border_TopOrBottom_3.anchorPoint = new Vector2(0, 0.5f);
-                border_TopOrBottom_3.position = new Vector2(481, 160);
-                border_TopOrBottom_3.scaleY *= 27;
-                border_TopOrBottom_4.anchorPoint = new Vector2(0, 0.5f);
-                border_TopOrBottom_4.position = new Vector2(481 + border_TopOrBottom_3.width * SETTINGS.spriteScale * (0.5f), 160);
-                border_TopOrBottom_4.scaleY *= 27;
-                border_TopOrBottom_4.scaleX *= SETTINGS.ScreenOffset.X/20;
+                box_Right_1.anchorPoint = new Vector2(0, 0.5f);
+                box_Right_1.position = new Vector2(481, 160);
+                box_Right_1.scaleY *= 27;
+                box_Right_2.anchorPoint = new Vector2(0, 0.5f);
+                box_Right_2.position = new Vector2(481 + box_Right_1.width * SETTINGS.spriteScale * (0.5f), 160);
+                box_Right_2.scaleY *= 27;
+                box_Right_2.scaleX *= SETTINGS.ScreenOffset.X/20;
 
                 border_Right.rotation = -90;
                 border_Right.anchorPoint = new Vector2(0.5f, 0);

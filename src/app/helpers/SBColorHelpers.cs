@@ -28,7 +28,7 @@ namespace lanritor
 				
 		public static fgColor sbColorBlending(fgColor c1, fgColor c2)
         {
-            return __blendingTable[(int)(byte)c1,(int)(byte)c2];
+            return __blendingTable[(int)c1,(int)c2];
         }
 
 
@@ -94,7 +94,7 @@ namespace lanritor
 
         public static Sce.PlayStation.Core.UByte4 fgColorToColor(fgColor c)
         {
-            return __renderColors[(int)(byte)c];
+            return __renderColors[(int)c];
         }
     }
 }

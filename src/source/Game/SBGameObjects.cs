@@ -126,7 +126,7 @@ namespace lanritor
 
 	public class SBNature
 	{
-		internal enum SBNatureStrepType
+		internal enum SBNatureStepType
 		{
 			SNOW,
 			STARS
@@ -147,7 +147,7 @@ namespace lanritor
 		private float size, sizeRand;
 		private bool valid;
 		
-		SBNatureStrepType type;
+		SBNatureStepType type;
 		float time;
 		
 		public SBNature (FXSvgDoc doc, SBWorldSettings world)
@@ -171,7 +171,7 @@ namespace lanritor
 				size = 7;
 				sizeRand = 3;
 				rotationVelocity = 180;
-				type = SBNatureStrepType.SNOW;
+				type = SBNatureStepType.SNOW;
 				color = Colors.White;
 		
 				string [] particlesNames = new string[5];
@@ -213,7 +213,7 @@ namespace lanritor
 					sizeRand = 15;
 					rect = new CGRect(0, 0, world.width, world.height);
 					fromRect = new CGRect(0, 0, world.width, world.height);
-					type = SBNatureStrepType.STARS;
+					type = SBNatureStepType.STARS;
 					velocity = 20;
 					velocityRand = 10;
 					particlesNames[0] = "star";
@@ -268,7 +268,7 @@ namespace lanritor
 			
 			p.step = 0;
 			p.endStep = (int) (150 + CCMath.ccRandomMinus1_1()*50); 
-			((SpriteBase)sprite).Color = color;
+			sprite.Color = color;
 			sprite.visible = true;
 			sprite.opacity = 255;
 		}
@@ -293,10 +293,10 @@ namespace lanritor
 			{
 				sbNatureParticle p = particles[i];
 				switch (type) {
-				case SBNatureStrepType.SNOW:
+				case SBNatureStepType.SNOW:
 					snowStep(ref p, dtV);
 					break;
-				case SBNatureStrepType.STARS:
+				case SBNatureStepType.STARS:
 					starsStep(ref p, dtV);
 					break;
 				}

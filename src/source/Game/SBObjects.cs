@@ -54,7 +54,7 @@ namespace lanritor
 		{
 			base.initWithImage(img, def, chipmunk);
 			type = sbSceneObjectType.SB_SCENE_CROSS;
-			_rotationSpeed = (float) -(CCMath.M_PI_4);
+			_rotationSpeed = -CCMath.M_PI_4;
 			rotationDirection = 1;
 			_radius =  img.rect.width*0.5f;
 		}
@@ -200,7 +200,7 @@ namespace lanritor
 			sprite   = new CCSprite();
 			type = t;
 			_force = SBShared.Shared().forces.addForceFromNode(def.path, chipmunk);
-			_force.rotate((float) (CCMath.M_PI));
+			_force.rotate(CCMath.M_PI);
 
 			_radius  = def.path.bb.width*0.5f + 10.0f;
 		}
@@ -243,7 +243,7 @@ namespace lanritor
 		{
 			get
 			{
-				return _force.direction * (float) CCMath.M_PI_4;
+				return _force.direction * CCMath.M_PI_4;
 			}
 		}
 	}
