@@ -57,9 +57,9 @@ namespace lanritor
 
 		private static Dictionary<int, SBSoundPlayer> _playSounds = new Dictionary<int, SBSoundPlayer> ();
 
-		private static Sound []_sounds = new Sound[25];
-		private static SBSoundPlayer []_players = new SBSoundPlayer[25];
-		private static Bgm[] _musics = new Bgm[25];
+		private static Sound []_sounds = new Sound[(int)sbSoundTypes.SOUND_TYPES_NUM];
+		private static SBSoundPlayer []_players = new SBSoundPlayer[(int)sbSoundTypes.SOUND_TYPES_NUM];
+		private static Bgm[] _musics = new Bgm[(int)sbSoundTypes.SOUND_TYPES_NUM];
 
 		public static int playInternal(sbSoundTypes soundId, float gain, bool loop)
 		{
@@ -228,7 +228,7 @@ namespace lanritor
 				return SOUNDS_GAIN;
 
 			}
-			return 1.0f;
+			return BG_MUSIC_GAIN;
 		}
 
 		private static BgmPlayer __musicPlayer = null;

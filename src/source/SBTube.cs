@@ -154,7 +154,7 @@ namespace lanritor
         void startOilSound()
         {
             if (!_playSounds) return;
-            if (_sound < 0) _sound = SBSounds.play(sbSoundTypes.SOUND_OIL, 0.7f, true);
+            if (_sound < 0) _sound = SBSounds.play(sbSoundTypes.SOUND_OIL, SBSounds.SOUNDS_GAIN, true);
         }
         
         void stopOilSound()

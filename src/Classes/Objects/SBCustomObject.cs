@@ -385,26 +385,26 @@ namespace lanritor
 			if (_linkMovementToObj != null && (_linkMovementToObj as SBEye) == null )
 			{
 				if (_linkedMoveSound == 0)
-					_linkedMoveSound = SBSounds.play(_linkedMoveSoundType, 0.7f, true);
+					_linkedMoveSound = SBSounds.play(_linkedMoveSoundType, SBSounds.SOUNDS_GAIN, true);
 			}
 			else
 			{
 			if (_moveSound == 0)
-					_moveSound = SBSounds.play(_moveSoundType, 0.7f, true);
+					_moveSound = SBSounds.play(_moveSoundType, SBSounds.SOUNDS_GAIN, true);
 			}
 		}
 		
         private void playRotateToAngleSound()
 		{
             if (_rotateToAngleSound == 0)
-                _rotateToAngleSound = SBSounds.play(_rotateToAngleSoundType, 0.7f, true);
+                _rotateToAngleSound = SBSounds.play(_rotateToAngleSoundType, SBSounds.SOUNDS_GAIN, true);
 		}
 
         private void playRotationSound()
 		{
             if (_rotationSound == 0)
 			{
-				_rotationSound = SBSounds.play(_rotationSoundType, 0.7f, true);
+				_rotationSound = SBSounds.play(_rotationSoundType, SBSounds.SOUNDS_GAIN, true);
 			}
 		}
 		
