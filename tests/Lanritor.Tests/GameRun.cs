@@ -11,7 +11,7 @@ namespace lanritor.Tests
 	{
 		public static string NewDocuments()
 		{
-			return Path.Combine(Path.GetTempPath(), "lanritor-jobs-" + Guid.NewGuid().ToString("N")) + "/";
+			return Path.Combine(Path.GetTempPath(), "lanritor-run-" + Guid.NewGuid().ToString("N")) + "/";
 		}
 
 		// the printed lines; rest: the input the program left unread

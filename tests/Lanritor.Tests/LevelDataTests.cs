@@ -8,7 +8,7 @@ using Xunit;
 
 namespace lanritor.Tests
 {
-	// Issue 7: every level file, in both modes, opens as the program opens it and runs with its oil started.
+	// Every level file, in both modes, opens as the program opens it and runs with its oil started.
 	public class LevelDataTests : IDisposable
 	{
 		readonly string _oldDocs = SETTINGS.DocumentsPath;
@@ -26,7 +26,7 @@ namespace lanritor.Tests
 		[Fact]
 		public void EveryLevelOpensAndRunsItsOilInBothModes()
 		{
-			SlipTests.Boot(_docs);
+			LevelObjectTests.Boot(_docs);
 			List<string> failures = new List<string>();
 			foreach (bool antigravity in new[] { false, true })
 			{

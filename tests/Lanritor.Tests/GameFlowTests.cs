@@ -6,8 +6,8 @@ using static lanritor.Tests.GameRun;
 
 namespace lanritor.Tests
 {
-	// One test a job of PLAN.md, driven through AppMain's loop with an input script (points in game space).
-	public class JobTests : IDisposable
+	// One test for each part of the game, driven through AppMain's loop with an input script (points in game space).
+	public class GameFlowTests : IDisposable
 	{
 		const string ToMenu = "wait 40\n";      // the loading scene, then the main menu
 		const string ToLevel = "wait 60\n";     // the loading scene, then the level open at the last exit
@@ -26,7 +26,7 @@ namespace lanritor.Tests
 		}
 
 		[Fact]
-		public void J01_StartShowsMenuOrTheLevelOpenAtLastExit()
+		public void StartShowsMenuOrTheLevelOpenAtLastExit()
 		{
 			List<string> output = Run(_docs, ToMenu);
 			Assert.Equal(new[] { "SBLoadingGameScene", "SBLevelScene" }, Scenes(output));
@@ -39,7 +39,7 @@ namespace lanritor.Tests
 		}
 
 		[Fact]
-		public void J02_MenuPlaysShowsCreditsAndLeaves()
+		public void MenuPlaysShowsCreditsAndLeaves()
 		{
 			Assert.Equal(new[] { "SBLoadingCutScene", "SBCutSceneStartGame" },
 				Scenes(Run(_docs, ToMenu + "press Cross\nwait 20\n")).Skip(2));
@@ -56,7 +56,7 @@ namespace lanritor.Tests
 		}
 
 		[Fact]
-		public void J03_CreditsBackToMenu()
+		public void CreditsBackToMenu()
 		{
 			List<string> output = Run(_docs, ToMenu + "press Square\nwait 5\n" + BackButton + "wait 20\n");
 			Assert.Equal(new[] { "SBCreditsScene", "SBLoadingLevelScene", "SBLevelScene" }, Scenes(output).Skip(2));
@@ -64,7 +64,7 @@ namespace lanritor.Tests
 		}
 
 		[Fact]
-		public void J04_CutScenesStartGameToLevel1AndEndGameAfterLastLevel()
+		public void CutScenesStartGameToLevel1AndEndGameAfterLastLevel()
 		{
 			List<string> output = Run(_docs, ToMenu + "press Cross\nwait 1250\n");
 			Assert.Equal(new[] { "SBLoadingCutScene", "SBCutSceneStartGame", "SBLoadingLevelScene", "SBLevelScene" }, Scenes(output).Skip(2));
@@ -81,7 +81,7 @@ namespace lanritor.Tests
 		}
 
 		[Fact]
-		public void J05_ChaptersSelectBackAndLocks()
+		public void ChaptersSelectBackAndLocks()
 		{
 			SBShared.IsTrial = false;
 			Progress(_docs, 1, 1, 3);
@@ -105,7 +105,7 @@ namespace lanritor.Tests
 		}
 
 		[Fact]
-		public void J06_LevelSelectionSelectsAndLocks()
+		public void LevelSelectionSelectsAndLocks()
 		{
 			Progress(_docs, 1, 2, 3);
 			// the current level (3) sits in the middle; level 4 beside it is locked
@@ -122,7 +122,7 @@ namespace lanritor.Tests
 		}
 
 		[Fact]
-		public void J07_PlayLevel1ToCompletionAndContinue()
+		public void PlayLevel1ToCompletionAndContinue()
 		{
 			Progress(_docs, 1, 0, 0, "1.svg");
 			// the line dragged out of the inventory onto the spot that levels/1.svg marks (plugs the cup's hole), the tube tapped
@@ -134,7 +134,7 @@ namespace lanritor.Tests
 		}
 
 		[Fact]
-		public void J08_PauseMenuResumeRestartSelectionAndToggles()
+		public void PauseMenuResumeRestartSelectionAndToggles()
 		{
 			Progress(_docs, 1, 1, 3, "2.svg");
 			string script = ToLevel + PauseButton + Music + PauseButton + Sound
@@ -149,7 +149,7 @@ namespace lanritor.Tests
 		}
 
 		[Fact]
-		public void J09_HintButtonAndCoolDownAfterChapter1()
+		public void HintButtonAndCoolDownAfterChapter1()
 		{
 			// chapter 1: hints one after another; chapter 2: the second waits out the cool-down (120 s)
 			Progress(_docs, 1, 1, 3, "2.svg");
@@ -175,7 +175,7 @@ namespace lanritor.Tests
 		}
 
 		[Fact]
-		public void J10_ResumeReopensTheLevelWithItsPieces()
+		public void ResumeReopensTheLevelWithItsPieces()
 		{
 			Progress(_docs, 1, 1, 3);
 			Run(_docs, ToMenu + "press Cross\nwait 5\npress Cross\nwait 5\npress Cross\nwait 20\n" + Drag(22, 22, 100, 100, 300, 150));
@@ -200,7 +200,7 @@ namespace lanritor.Tests
 		}
 
 		[Fact]
-		public void J11_AntigravityModeOnceUnlocked()
+		public void AntigravityModeOnceUnlocked()
 		{
 			Progress(_docs, 2, 60, 3);
 			Progress(_docs, 1, 1, 1);
@@ -216,7 +216,7 @@ namespace lanritor.Tests
 		}
 
 		[Fact]
-		public void J12_SoundAndMusicFollowTheSavedSettings()
+		public void SoundAndMusicFollowTheSavedSettings()
 		{
 			SBUserProgressData data = Progress(_docs, 1, 0, 0);
 			data.SoundOff = data.MusicOff = true;
@@ -244,7 +244,7 @@ namespace lanritor.Tests
 		}
 
 		[Fact]
-		public void J13_ProgressAndCountersSurviveARestart()
+		public void ProgressAndCountersSurviveARestart()
 		{
 			// oil spilled in level 2 (no piece placed), then back to the level selection
 			string spill = ToLevel + "press Cross\nwait 150\n" + PauseButton + ToSelection + "wait 40\n";

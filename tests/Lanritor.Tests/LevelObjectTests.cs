@@ -8,13 +8,13 @@ using Xunit;
 
 namespace lanritor.Tests
 {
-	// Issue 8: the slips, through an SBScene built from a small level after the loading scene's setup.
-	public class SlipTests : IDisposable
+	// Level objects, through an SBScene built from a small level after the loading scene's setup.
+	public class LevelObjectTests : IDisposable
 	{
 		readonly string _oldDocs = SETTINGS.DocumentsPath;
-		readonly string _docs = Path.Combine(Path.GetTempPath(), "lanritor-slips-" + Guid.NewGuid().ToString("N")) + "/";
+		readonly string _docs = Path.Combine(Path.GetTempPath(), "lanritor-objects-" + Guid.NewGuid().ToString("N")) + "/";
 
-		public SlipTests()
+		public LevelObjectTests()
 		{
 			Boot(_docs);
 		}
