@@ -53,7 +53,7 @@ namespace lanritor
         
         public void draw() {
             if (_forces.Count <= 0) return;
-            var gl = Sce.PlayStation.HighLevel.GameEngine2D.Director.Instance.GL;
+            var gl = Director.Instance.GL;
             var context = gl.Context;
             var mvp = gl.GetMVP();
             context.SetShaderProgram(_shader);

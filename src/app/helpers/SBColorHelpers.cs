@@ -16,14 +16,14 @@ namespace lanritor
 		{fgColor.FG_GREEN,	fgColor.FG_NONE,	fgColor.FG_NONE,	fgColor.FG_NONE,	fgColor.FG_NONE,	fgColor.FG_NONE,	fgColor.FG_NONE},
         };
 
-        static Sce.PlayStation.Core.UByte4[] __renderColors = new [] {
-            new Sce.PlayStation.Core.UByte4( 0,   0,   0,    255 ),
-            new Sce.PlayStation.Core.UByte4( 255, 0,   0,    255 ),
-            new Sce.PlayStation.Core.UByte4( 255, 255, 0,    255 ),
-            new Sce.PlayStation.Core.UByte4( 0,   0,   255,  255 ),
-            new Sce.PlayStation.Core.UByte4( 255, 160, 0,    255 ),
-            new Sce.PlayStation.Core.UByte4( 153, 0,   153,  255 ),
-            new Sce.PlayStation.Core.UByte4( 0,   255, 0,    255 ),
+        static UByte4[] __renderColors = new [] {
+            new UByte4( 0,   0,   0,    255 ),
+            new UByte4( 255, 0,   0,    255 ),
+            new UByte4( 255, 255, 0,    255 ),
+            new UByte4( 0,   0,   255,  255 ),
+            new UByte4( 255, 160, 0,    255 ),
+            new UByte4( 153, 0,   153,  255 ),
+            new UByte4( 0,   255, 0,    255 ),
         };			
 				
 		public static fgColor sbColorBlending(fgColor c1, fgColor c2)
@@ -45,9 +45,9 @@ namespace lanritor
             }
         }
 
-        public static Sce.PlayStation.Core.Vector4 hsvToColor(float h, float s, float v)
+        public static Vector4 hsvToColor(float h, float s, float v)
         {
-            Sce.PlayStation.Core.Vector4 renderColor = new Sce.PlayStation.Core.Vector4(0, 0, 0, 1);
+            Vector4 renderColor = new Vector4(0, 0, 0, 1);
 			
             double r;
 			double g;
@@ -92,7 +92,7 @@ namespace lanritor
             return renderColor;
         }
 
-        public static Sce.PlayStation.Core.UByte4 fgColorToColor(fgColor c)
+        public static UByte4 fgColorToColor(fgColor c)
         {
             return __renderColors[(int)c];
         }
